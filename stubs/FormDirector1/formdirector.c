@@ -1,0 +1,135 @@
+/*
+ * Stand-in for the native FormDirector worker, DorreVik.Common.FormDirector1.1.0.22.0.ssm, which
+ * can't be had. It holds the settings of each worker instance; the licence calls always refuse.
+ */
+#include <stdlib.h>
+#include "worker.h"
+#include "formdirector.h"
+
+static int liveWorkers = 0;
+
+EXPORT int WorkerInitialize(FdWorker **pID, const wchar16 *additionalDebugLogLines)
+{
+    FdWorker *w = calloc(1, sizeof(FdWorker));
+    (void)additionalDebugLogLines;
+    if (!w)
+        return FD_ERR_MEMORY;
+    w->errorLevel = 1; /* warnings are reported by default */
+    w->logFile = w16dup(NULL);
+    liveWorkers++;
+    *pID = w;
+    return 0;
+}
+
+EXPORT int WorkerInitialize2(FdWorker *w, intptr_t *pegId)
+{
+    *pegId = (intptr_t)w;
+    return 0;
+}
+
+EXPORT int WorkerAddReference(FdWorker *w)
+{
+    return ++w->refs;
+}
+
+EXPORT int WorkerDeleteReference(FdWorker *w)
+{
+    return --w->refs;
+}
+
+EXPORT int WorkerDestroy(FdWorker *w)
+{
+    fd_close_all(w);
+    free(w->logFile);
+    free(w);
+    liveWorkers--;
+    return 0;
+}
+
+EXPORT int WorkerCanDestroy(void)
+{
+    return liveWorkers == 0;
+}
+
+EXPORT int WorkerSetRunTime(FdWorker *w, int mode)
+{
+    w->runTime = mode;
+    return 0;
+}
+
+EXPORT int WorkerSetDesignRun(FdWorker *w, int (*designRun)(void *), void *user)
+{
+    w->designRun = designRun;
+    (void)user;
+    return 0;
+}
+
+EXPORT int WorkerGetDebug(FdWorker *w, int *pVal)
+{
+    *pVal = w->debug;
+    return 0;
+}
+
+EXPORT int WorkerSetDebug(FdWorker *w, int val)
+{
+    w->debug = val;
+    return 0;
+}
+
+EXPORT int WorkerGetDebugLogFile(FdWorker *w, wchar16 **pVal)
+{
+    *pVal = bstr_from_w16(w->logFile);
+    return *pVal ? 0 : FD_ERR_MEMORY;
+}
+
+EXPORT int WorkerSetDebugLogFile(FdWorker *w, const wchar16 *val)
+{
+    wchar16 *copy = w16dup(val);
+    if (!copy)
+        return FD_ERR_MEMORY;
+    free(w->logFile);
+    w->logFile = copy;
+    return 0;
+}
+
+EXPORT int WorkerGetErrorLevel(FdWorker *w, int *pVal)
+{
+    *pVal = w->errorLevel;
+    return 0;
+}
+
+EXPORT int WorkerSetErrorLevel(FdWorker *w, int val)
+{
+    w->errorLevel = val;
+    return 0;
+}
+
+EXPORT int WorkerGetEvalMode(FdWorker *w, int *pVal)
+{
+    *pVal = w->evalMode;
+    return 0;
+}
+
+EXPORT int WorkerSetEvalMode(FdWorker *w, int mode)
+{
+    w->evalMode = mode;
+    return 0;
+}
+
+/* No key exists: every unlock is refused. */
+EXPORT int WorkerUnlockRuntime(FdWorker *w, int pw0, int pw1, int pw2, int pw3)
+{
+    (void)w; (void)pw0; (void)pw1; (void)pw2; (void)pw3;
+    return FD_ERR_LICENSE;
+}
+
+EXPORT int WorkerUnlockWeb(FdWorker *w, const char *unlockKey)
+{
+    (void)w; (void)unlockKey;
+    return FD_ERR_LICENSE;
+}
+
+void fd_close_all(FdWorker *w)
+{
+    (void)w;
+}

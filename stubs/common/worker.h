@@ -1,0 +1,25 @@
+/*
+ * Shared by the stand-in workers in stubs/: these replace the native workers of the four
+ * components, which can't be had. Strings, BSTRs and image handles cross the boundary as
+ * ../shared/DESIGN.md describes them for Mono on Linux.
+ */
+#ifndef STUBS_WORKER_H
+#define STUBS_WORKER_H
+
+#include <stdint.h>
+#include <stddef.h>
+
+#define EXPORT __attribute__((visibility("default")))
+
+/* UTF-16 text as the managed side passes LPWStr and BSTR strings. */
+typedef uint16_t wchar16;
+
+size_t w16len(const wchar16 *s);
+wchar16 *w16dup(const wchar16 *s);
+/* UTF-8 <-> UTF-16; the results are malloc'd and null-terminated. */
+char *w16_to_utf8(const wchar16 *s);
+wchar16 *utf8_to_w16(const char *s);
+/* A BSTR that Mono frees: the 4-byte byte length before the text, the pointer to the text. */
+wchar16 *bstr_from_w16(const wchar16 *s);
+
+#endif
