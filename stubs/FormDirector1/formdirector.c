@@ -1,6 +1,7 @@
 /*
  * Stand-in for the native FormDirector worker, DorreVik.Common.FormDirector1.1.0.22.0.ssm, which
- * can't be had. It holds the settings of each worker instance; the licence calls always refuse.
+ * can't be had. This file holds the settings of each worker instance; the licence calls always
+ * refuse. files.c reads and writes the form files, images.c the template images and crops.
  */
 #include <stdlib.h>
 #include "worker.h"
@@ -39,8 +40,8 @@ EXPORT int WorkerDeleteReference(FdWorker *w)
 
 EXPORT int WorkerDestroy(FdWorker *w)
 {
-    fd_close_all(w);
     free(w->logFile);
+    free(w->newFilename);
     free(w);
     liveWorkers--;
     return 0;
@@ -129,7 +130,3 @@ EXPORT int WorkerUnlockWeb(FdWorker *w, const char *unlockKey)
     return FD_ERR_LICENSE;
 }
 
-void fd_close_all(FdWorker *w)
-{
-    (void)w;
-}

@@ -180,6 +180,17 @@ namespace DorreVik.WinForms.FormDirector1
         #endregion Public Properties
 
         #region Initialization 
+        /// <summary>
+        /// Creates a field with an empty construction item and empty operations and other data
+        /// items.
+        /// </summary>
+        public Field()
+        {
+            this.construction = new DataItem();
+            this.operations = new DataItemCollection();
+            this.otherDataItems = new DataItemCollection();
+        }
+
         #region Internal Methods
         /// <summary>
 		/// Writes a <see cref="Field"/> to a form library file

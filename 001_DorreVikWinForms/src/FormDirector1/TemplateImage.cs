@@ -299,7 +299,10 @@ namespace DorreVik.WinForms.FormDirector1
                     // the stored values.
                     returnBitmap = System.Drawing.Image.FromHbitmap(hbitmap);
 
-                    returnBitmap.SetResolution(this.HorizontalResolution, this.VerticalResolution);
+                    // Data set through CompressedData leaves the stored resolution unknown; the
+                    // bitmap then keeps the resolution that the data carries.
+                    if (this.HorizontalResolution > 0 && this.VerticalResolution > 0)
+                        returnBitmap.SetResolution(this.HorizontalResolution, this.VerticalResolution);
 
                     FormDirector.DeleteObject(hbitmap);
                 }
