@@ -21,7 +21,6 @@
 #include <errno.h>
 #include <fcntl.h>
 #include <libgen.h>
-#include <locale.h>
 #include <stdlib.h>
 #include <string.h>
 #include <sys/file.h>
@@ -29,15 +28,8 @@
 #include <unistd.h>
 #include <expat.h>
 #include "formdirector.h"
-
-/* Numbers in the files are written and read the same way whatever the process's locale. */
-static locale_t c_numbers(void)
-{
-    static locale_t c = (locale_t)0;
-    if (!c)
-        c = newlocale(LC_NUMERIC_MASK, "C", (locale_t)0);
-    return c;
-}
+#include "packed.h"
+#include "settings.h"
 
 /* ---- Opening and closing ---- */
 
@@ -269,11 +261,11 @@ EXPORT int WorkerWriteFormTemplateImage(FdWorker *w, const wchar16 *type, const 
         return FD_ERR_NULL_DATA;
     if (length <= 0)
         return FD_ERR_ZERO_LENGTH;
-    char *text = fd_base64_encode(data, (size_t)length);
+    char *text = base64_encode(data, (size_t)length);
     if (!text)
         return FD_ERR_MEMORY;
     FILE *fp = w->writer->fp;
-    locale_t numbers = uselocale(c_numbers());
+    locale_t numbers = uselocale(c_numeric());
     indent(w);
     fputs("<TemplateImage type=\"", fp);
     put_escaped(fp, type, 1);
@@ -541,7 +533,7 @@ static void read_template_image(Reader *r)
 {
     FdWorker *w = r->w;
     size_t length = 0;
-    uint8_t *data = fd_base64_decode(r->text, &length);
+    uint8_t *data = base64_decode(r->text, &length);
     if (!data) {
         stop(r, FD_ERR_FORMAT);
         return;
@@ -612,7 +604,7 @@ int fd_parse(FdWorker *w, FdFile *file, int fileType)
     XML_SetUserData(r.parser, &r);
     XML_SetElementHandler(r.parser, on_start, on_end);
     XML_SetCharacterDataHandler(r.parser, on_text);
-    locale_t numbers = uselocale(c_numbers());
+    locale_t numbers = uselocale(c_numeric());
     fflush(file->fp);
     rewind(file->fp);
     char buffer[65536];
@@ -645,56 +637,4 @@ EXPORT int WorkerParseFormSetFile(FdWorker *w, FdFile *file)
 EXPORT int WorkerParseFormDefinitionFile(FdWorker *w, FdFile *file)
 {
     return fd_parse(w, file, FD_FORM_FILE);
-}
-
-/* ---- Base64 ---- */
-
-static const char alphabet[] = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
-
-char *fd_base64_encode(const uint8_t *data, size_t length)
-{
-    char *text = malloc((length + 2) / 3 * 4 + 1), *o = text;
-    if (!text)
-        return NULL;
-    for (size_t i = 0; i < length; i += 3) {
-        uint32_t v = (uint32_t)data[i] << 16 | (i + 1 < length ? (uint32_t)data[i + 1] << 8 : 0) | (i + 2 < length ? data[i + 2] : 0);
-        *o++ = alphabet[v >> 18];
-        *o++ = alphabet[(v >> 12) & 63];
-        *o++ = i + 1 < length ? alphabet[(v >> 6) & 63] : '=';
-        *o++ = i + 2 < length ? alphabet[v & 63] : '=';
-    }
-    *o = 0;
-    return text;
-}
-
-uint8_t *fd_base64_decode(const char *text, size_t *length)
-{
-    size_t n = strlen(text), o = 0;
-    uint8_t *data = malloc(n / 4 * 3 + 3);
-    uint32_t v = 0;
-    int bits = 0, padding = 0;
-    if (!data)
-        return NULL;
-    for (size_t i = 0; i < n; i++) {
-        char c = text[i];
-        const char *p = c ? strchr(alphabet, c) : NULL;
-        if (c == ' ' || c == '\n' || c == '\r' || c == '\t')
-            continue;
-        if (c == '=') {
-            padding++;
-            continue;
-        }
-        if (!p || padding) {
-            free(data);
-            return NULL;
-        }
-        v = v << 6 | (uint32_t)(p - alphabet);
-        bits += 6;
-        if (bits >= 8) {
-            bits -= 8;
-            data[o++] = (uint8_t)(v >> bits);
-        }
-    }
-    *length = o;
-    return data;
 }

@@ -88,8 +88,4 @@ typedef struct FdWorker {
 /* Parses an open file of the given kind, firing the worker's callbacks as it reads. */
 int fd_parse(FdWorker *w, FdFile *file, int fileType);
 
-/* Base64, as template images stand in the XML. */
-char *fd_base64_encode(const uint8_t *data, size_t length);
-uint8_t *fd_base64_decode(const char *text, size_t *length);
-
 #endif

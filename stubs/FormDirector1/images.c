@@ -1,15 +1,11 @@
 /*
- * Stand-in FormDirector worker (see formdirector.c): template images and field crops.
- *
- * Compressed data is the worker's own self-describing form: "FDT1", then width and height
- * (int32) and the horizontal and vertical resolution (float), then the packed rows of the
- * bitonal image (top row first, most significant bit leftmost, 1 for black) deflated by zlib.
+ * Stand-in FormDirector worker (see formdirector.c): template images and field crops. Compressed
+ * data is the packed form of ../common/packed.h.
  */
 #include <stdlib.h>
-#include <string.h>
-#include <zlib.h>
 #include "formdirector.h"
 #include "image.h"
+#include "packed.h"
 
 /* The managed BitmapInfo and RGBQUAD. */
 typedef struct {
@@ -20,19 +16,6 @@ typedef struct {
     int32_t nColors;
 } BitmapInfo;
 
-typedef struct {
-    char magic[4];
-    int32_t width, height;
-    float xres, yres;
-} Header;
-
-static const char MAGIC[4] = { 'F', 'D', 'T', '1' };
-
-static int row_bytes(int width)
-{
-    return (width + 7) / 8;
-}
-
 /* A 1 bpp PIX of the locked bitmap that the managed side describes. */
 static int pix_from_bitmapinfo(const BitmapInfo *bmi, PIX **out)
 {
@@ -41,60 +24,11 @@ static int pix_from_bitmapinfo(const BitmapInfo *bmi, PIX **out)
         return FD_ERR_NULL_IMAGE;
     if (bmi->bpp != 1)
         return FD_ERR_IMAGE_FORMAT;
-    if (bmi->width <= 0 || bmi->height <= 0)
+    /* A zero bit is black when zeroColor is 0. */
+    *out = pix_from_bitonal_rows(bmi->buf, bmi->width, bmi->height, bmi->stride, bmi->zeroColor == 0);
+    if (!*out)
         return FD_ERR_PARAMETER;
-    PIX *pix = pixCreate(bmi->width, bmi->height, 1);
-    if (!pix)
-        return FD_ERR_MEMORY;
-    int bytes = row_bytes(bmi->width);
-    uint8_t last = (uint8_t)(0xFF << ((8 - bmi->width % 8) % 8));
-    for (int y = 0; y < bmi->height; y++) {
-        const uint8_t *row = bmi->buf + (intptr_t)y * bmi->stride;
-        l_uint32 *line = pixGetData(pix) + (size_t)y * pixGetWpl(pix);
-        for (int k = 0; k < bytes; k++) {
-            /* A zero bit is black when zeroColor is 0. */
-            uint8_t v = (uint8_t)(bmi->zeroColor == 0 ? ~row[k] : row[k]);
-            SET_DATA_BYTE(line, k, k == bytes - 1 ? v & last : v);
-        }
-    }
-    pixSetResolution(pix, (l_int32)(bmi->xres + 0.5f), (l_int32)(bmi->yres + 0.5f));
-    *out = pix;
-    return FD_OK;
-}
-
-/* The compressed form of a 1 bpp PIX, in memory that WorkerDeleteNativeMemory frees. */
-static int compress_pix(PIX *pix, float xres, float yres, uint8_t **data, int *length)
-{
-    int w = pixGetWidth(pix), h = pixGetHeight(pix), bytes = row_bytes(w);
-    uLong raw = (uLong)bytes * (uLong)h;
-    uint8_t *rows = malloc(raw ? raw : 1);
-    uLongf packed = compressBound(raw);
-    uint8_t *out = malloc(sizeof(Header) + packed);
-    if (!rows || !out) {
-        free(rows);
-        free(out);
-        return FD_ERR_MEMORY;
-    }
-    for (int y = 0; y < h; y++) {
-        l_uint32 *line = pixGetData(pix) + (size_t)y * pixGetWpl(pix);
-        for (int k = 0; k < bytes; k++)
-            rows[(size_t)y * bytes + k] = (uint8_t)GET_DATA_BYTE(line, k);
-    }
-    Header header;
-    memcpy(header.magic, MAGIC, 4);
-    header.width = w;
-    header.height = h;
-    header.xres = xres;
-    header.yres = yres;
-    memcpy(out, &header, sizeof(Header));
-    int z = compress2(out + sizeof(Header), &packed, rows, raw, Z_BEST_COMPRESSION);
-    free(rows);
-    if (z != Z_OK) {
-        free(out);
-        return FD_ERR_MEMORY;
-    }
-    *data = out;
-    *length = (int)(sizeof(Header) + packed);
+    pixSetResolution(*out, (l_int32)(bmi->xres + 0.5f), (l_int32)(bmi->yres + 0.5f));
     return FD_OK;
 }
 
@@ -106,46 +40,18 @@ static int decompress_pix(const uint8_t *data, int length, PIX **out, float *xre
         return FD_ERR_NULL_DATA;
     if (length <= 0)
         return FD_ERR_ZERO_LENGTH;
-    Header header;
-    if ((size_t)length < sizeof(Header))
-        return FD_ERR_FORMAT;
-    memcpy(&header, data, sizeof(Header));
-    if (memcmp(header.magic, MAGIC, 4) != 0 || header.width <= 0 || header.height <= 0)
-        return FD_ERR_FORMAT;
-    int bytes = row_bytes(header.width);
-    uLongf raw = (uLongf)bytes * (uLongf)header.height;
-    uint8_t *rows = malloc(raw);
-    if (!rows)
-        return FD_ERR_MEMORY;
-    uLongf unpacked = raw;
-    if (uncompress(rows, &unpacked, data + sizeof(Header), (uLong)(length - sizeof(Header))) != Z_OK || unpacked != raw) {
-        free(rows);
-        return FD_ERR_FORMAT;
-    }
-    PIX *pix = pixCreate(header.width, header.height, 1);
-    if (!pix) {
-        free(rows);
-        return FD_ERR_MEMORY;
-    }
-    for (int y = 0; y < header.height; y++) {
-        l_uint32 *line = pixGetData(pix) + (size_t)y * pixGetWpl(pix);
-        for (int k = 0; k < bytes; k++)
-            SET_DATA_BYTE(line, k, rows[(size_t)y * bytes + k]);
-    }
-    free(rows);
-    pixSetResolution(pix, (l_int32)(header.xres + 0.5f), (l_int32)(header.yres + 0.5f));
-    *xres = header.xres;
-    *yres = header.yres;
-    *out = pix;
-    return FD_OK;
+    int result = pix_unpack(data, (size_t)length, out, xres, yres);
+    return result == PACKED_OK ? FD_OK : result == PACKED_NO_MEMORY ? FD_ERR_MEMORY : FD_ERR_FORMAT;
 }
 
 /* Compresses an imported image and hands back its size and resolution; frees the PIX. */
 static int import(PIX *pix, float xres, float yres, uint8_t **data, int *length, int *width, int *height,
                   float *outXres, float *outYres)
 {
-    int result = compress_pix(pix, xres, yres, data, length);
+    size_t packed = 0;
+    int result = pix_pack(pix, xres, yres, data, &packed) == PACKED_OK ? FD_OK : FD_ERR_MEMORY;
     if (result == FD_OK) {
+        *length = (int)packed;
         *width = pixGetWidth(pix);
         *height = pixGetHeight(pix);
         *outXres = xres;

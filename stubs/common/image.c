@@ -142,6 +142,24 @@ PIX *pix_from_dib(const void *hdib)
     return pix;
 }
 
+PIX *pix_from_bitonal_rows(const uint8_t *rows, int width, int height, int stride, int zeroIsBlack)
+{
+    PIX *pix = width > 0 && height > 0 && rows ? pixCreate(width, height, 1) : NULL;
+    if (!pix)
+        return NULL;
+    int bytes = (width + 7) / 8;
+    uint8_t last = (uint8_t)(0xFF << ((8 - width % 8) % 8));
+    for (int y = 0; y < height; y++) {
+        const uint8_t *row = rows + (intptr_t)y * stride;
+        l_uint32 *line = pixGetData(pix) + (size_t)y * pixGetWpl(pix);
+        for (int k = 0; k < bytes; k++) {
+            uint8_t v = (uint8_t)(zeroIsBlack ? ~row[k] : row[k]);
+            SET_DATA_BYTE(line, k, k == bytes - 1 ? v & last : v);
+        }
+    }
+    return pix;
+}
+
 /* The PIX in a depth that DIBs and bitmaps take: 1, 4, 8 or 32; a new reference either way. */
 static PIX *pix_for_export(PIX *pix)
 {

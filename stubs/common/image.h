@@ -32,6 +32,9 @@ void *dib_from_pix(PIX *pix);
 /* Bytes of a DIB from its header to the end of its rows. */
 size_t dib_size(const void *hdib);
 
+/* 1 bpp PIX of packed rows (most significant bit leftmost); zeroIsBlack tells what a 0 bit is. */
+PIX *pix_from_bitonal_rows(const uint8_t *rows, int width, int height, int stride, int zeroIsBlack);
+
 /* GpBitmap -> PIX as pix_from_dib does; the resolution is also given as floats when asked. */
 PIX *pix_from_gdip(void *bitmap, float *xres, float *yres);
 /* PIX -> new GpBitmap with the given resolution (the PIX's own where zero). */

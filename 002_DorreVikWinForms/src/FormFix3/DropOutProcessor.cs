@@ -199,6 +199,8 @@ namespace DorreVik.WinForms.FormFix3
                     FormFixException.ThrowErrorInfo(errorInfo);
                 GC.KeepAlive(this);
             }
+            // The restored area replaces the cached one.
+            CopyAreaFromWorkerToWrapper();
         }
 
 		/// <summary>

@@ -19,6 +19,11 @@ namespace DorreVik.WinForms.FormFix3
 		/// </summary>
 		private const int USELESS_PARAM = 17;
 
+		/// <summary>
+		/// The buffer size, in characters, that the OMR calls pass for their strings.
+		/// </summary>
+		internal const int MAXSTRING = WorkerImports.OMR_MAX_SEGMENT_RESULT_LENGTH;
+
         /// <summary>
         /// Serialises loading, initialising and unloading of the shared worker DLL across all
         /// instances and threads.

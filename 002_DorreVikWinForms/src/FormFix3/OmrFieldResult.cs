@@ -14,7 +14,7 @@ namespace DorreVik.WinForms.FormFix3
         /// Filled in segment order by FillResult, so with a reversed read direction the last
         /// segment of the field comes first.
         /// </summary>
-        private readonly OmrSegmentResultCollection m_Segments;
+        private readonly OmrSegmentResultCollection m_Segments = new OmrSegmentResultCollection();
 
         ///<summary>
         ///Gets the Rectangle indicating the area on the image that was analyzed for this field, in image pixel co-ordinates.
@@ -25,7 +25,7 @@ namespace DorreVik.WinForms.FormFix3
         /// Gathers the text of every segment that read without error, in the order the segments are
         /// visited; failed segments add nothing.
         /// </summary>
-        private StringBuilder m_strFieldResult;
+        private StringBuilder m_strFieldResult = new StringBuilder();
 
         /// <summary>
         /// Gets the string result of this OMR field.

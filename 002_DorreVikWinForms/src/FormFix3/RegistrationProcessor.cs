@@ -70,6 +70,8 @@ namespace DorreVik.WinForms.FormFix3
                 {
                     FormFixException.ThrowErrorInfo(error);
                 }
+                // The caller keeps ownership of the model, which AlignImage and dropout use.
+                registrationResult.FormModel = model;
             }
             catch(Exception)
             {

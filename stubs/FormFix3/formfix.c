@@ -1,0 +1,1 @@
+int WorkerCanDestroy(void){return 1;}
