@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Collections.Generic;
 using DorreVik.WinForms.FormDirector1;
+using DorreVik.WinForms.FormFix3;
 
 namespace DorreVik.Examples
 {
@@ -19,8 +21,11 @@ namespace DorreVik.Examples
 				case "formdirector":
 					FormDirectorExample();
 					return 0;
+				case "formfix":
+					FormFixExample();
+					return 0;
 				default:
-					Console.Error.WriteLine("usage: DorreVik.Examples formdirector");
+					Console.Error.WriteLine("usage: DorreVik.Examples formdirector|formfix");
 					return 2;
 			}
 		}
@@ -102,6 +107,93 @@ namespace DorreVik.Examples
 				}
 			}
 			Console.WriteLine("Files in " + folder);
+		}
+	
+		/// <summary>
+		/// Draws a blank form and a filled copy of it, shifted, with writing in its box and two
+		/// marked bubbles; registers the copy to the form, aligns it, drops the box's printing out
+		/// and reads the bubbles.
+		/// </summary>
+		private static void FormFixExample()
+		{
+			Rectangle box = new Rectangle(40, 90, 320, 60);
+			Rectangle bubbles = new Rectangle(40, 200, 240, 80);
+			using (FormFix formFix = new FormFix())
+			using (Bitmap blank = Drawing.Bitonal(Drawing.Page(480, 320, 150, g => DrawForm(g, box, bubbles, 0, 0))))
+			using (Bitmap filled = Drawing.Bitonal(Drawing.Page(480, 320, 150, g =>
+			{
+				DrawForm(g, box, bubbles, 6, 4);
+				using (Pen pen = new Pen(Color.Black, 3))
+					g.DrawLines(pen, new[] { new Point(70, 130), new Point(110, 100), new Point(150, 160), new Point(200, 105), new Point(240, 125) });
+				g.FillEllipse(Brushes.Black, 6 + 40 + 2 * 60 + 12, 4 + 200 + 8, 36, 24);
+				g.FillEllipse(Brushes.Black, 6 + 40 + 12, 4 + 240 + 8, 36, 24);
+			})))
+			using (FormModel model = new FormModel(formFix))
+			using (FormImage filledImage = FormImage.FromBitmap(filled, formFix))
+			{
+				Dictionary<string, string> dataItems = new Dictionary<string, string>();
+				model.Name = "Order form";
+				model.ReadChecksum += (sender, e) => e.Checksum = 1;
+				model.ReadFormImage += (sender, e) => e.FormImage = FormImage.FromBitmap(blank, formFix);
+				model.WriteDataItem += (sender, e) => dataItems[e.Type] = e.Content;
+				model.ReadDataItem += (sender, e) => e.Content = dataItems.TryGetValue(e.Type, out string content) ? content : "";
+				model.ConstructDataItems();
+				model.ReleaseCachedData();
+				Console.WriteLine("FormModel \"" + model.Name + "\": " + model.Width + "x" + model.Height + " at " + model.HorizontalResolution +
+					" dpi, data items " + string.Join(", ", dataItems.Keys));
+
+				using (RegistrationProcessor registration = new RegistrationProcessor(formFix))
+				using (RegistrationResult registered = registration.RegisterToModel(filledImage, model))
+				using (FormImage aligned = registered.AlignImage(filledImage))
+				using (DropOutProcessor dropOut = new DropOutProcessor(formFix))
+				using (OmrProcessor omr = new OmrProcessor(formFix))
+				{
+					Console.WriteLine("Registration: " + registered.State);
+					using (Bitmap alignedBitmap = aligned.ToBitmap(false))
+						Console.WriteLine("Aligned image " + alignedBitmap.Width + "x" + alignedBitmap.Height + ", box corner black: " +
+							(alignedBitmap.GetPixel(box.X, box.Y).GetBrightness() < 0.5f));
+
+					dropOut.Area = box;
+					dropOut.DropOutMethod = DropOutMethod.DropOut;
+					DropOutResult field = dropOut.CreateImageOfField(filledImage, registered);
+					using (Bitmap fieldBitmap = field.Image.ToBitmap(false))
+						Console.WriteLine("Dropout of the box: " + fieldBitmap.Width + "x" + fieldBitmap.Height + ", " +
+							Drawing.CountBlack(fieldBitmap, new Rectangle(Point.Empty, fieldBitmap.Size)) + " black pixels, confidence " + field.Confidence);
+					field.Image.Dispose();
+
+					omr.Area = bubbles;
+					omr.FormModel = model;
+					omr.AnalysisComparisonMethod = OmrAnalysisComparisonMethod.CompareFullImageToFormModel;
+					for (int i = 0; i < 2; i++)
+					{
+						OmrSegmentModel segment = new OmrSegmentModel();
+						foreach (string value in new[] { "A", "B", "C", "D" })
+							segment.Bubbles.Add(new OmrBubbleModel(value));
+						omr.Segments.Add(segment);
+					}
+					OmrFieldResult result = omr.AnalyzeField(aligned);
+					Console.WriteLine("OMR field: \"" + result.Text + "\", confidence " + result.Confidence);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The printing of the example form, moved by dx, dy: a title bar, a box to write in and
+		/// two rows of four bubbles.
+		/// </summary>
+		private static void DrawForm(Graphics g, Rectangle box, Rectangle bubbles, int dx, int dy)
+		{
+			g.TranslateTransform(dx, dy);
+			g.FillRectangle(Brushes.Black, 20, 20, 440, 30);
+			g.DrawLine(Pens.Black, 20, 70, 460, 70);
+			using (Pen pen = new Pen(Color.Black, 2))
+			{
+				g.DrawRectangle(pen, box);
+				for (int row = 0; row < 2; row++)
+					for (int column = 0; column < 4; column++)
+						g.DrawEllipse(pen, bubbles.X + column * 60 + 8, bubbles.Y + row * 40 + 6, 44, 28);
+			}
+			g.ResetTransform();
 		}
 	}
 }

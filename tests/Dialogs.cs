@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -13,7 +12,7 @@ namespace DorreVik.Tests
 		{
 			internal string Title;
 			internal Size LogoSize;
-			internal List<string> Texts = new List<string>();
+			internal string WorkerInfo;
 		}
 
 		internal static Shown Show(System.Action showDialog)
@@ -26,6 +25,7 @@ namespace DorreVik.Tests
 					if (!form.Visible)
 						continue;
 					shown = new Shown { Title = form.Text };
+					shown.WorkerInfo = form.GetType().GetProperty("WorkerInfo")?.GetValue(form) as string;
 					Collect(form, shown);
 					form.Close();
 					break;
@@ -49,8 +49,6 @@ namespace DorreVik.Tests
 			{
 				if (child is PictureBox picture && picture.Image != null)
 					shown.LogoSize = picture.Image.Size;
-				if (!string.IsNullOrEmpty(child.Text))
-					shown.Texts.Add(child.Text);
 				Collect(child, shown);
 			}
 		}

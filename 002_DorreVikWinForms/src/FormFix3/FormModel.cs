@@ -208,10 +208,12 @@ namespace DorreVik.WinForms.FormFix3
 
 		/// <summary>
 		/// Called by the engine. It must never let an exception escape into native code: every
-		/// failure is written to errorInfo and reported as a return value of 1.
+		/// failure is written to errorInfo and reported as a return value of 1. The delegate types
+		/// carry the marshaling; Mono hands a null errorInfo to a callback whose own parameter is
+		/// marked [In, Out], so these parameters are left unmarked.
 		/// </summary>
 		private int ReadChecksumCallback (out int Checksum,
-			[In, Out] ErrorInfo errorInfo, int dwUser)
+			ErrorInfo errorInfo, int dwUser)
 		{
 			Checksum = 0;
 			try
@@ -252,7 +254,7 @@ namespace DorreVik.WinForms.FormFix3
 
 		private int ReadDataItemCallback (string Type,
 			out IntPtr Content,
-			[In, Out] ErrorInfo errorInfo, int dwUser)
+			ErrorInfo errorInfo, int dwUser)
 		{
 			Content = IntPtr.Zero;
 
@@ -292,7 +294,7 @@ namespace DorreVik.WinForms.FormFix3
 
 		private int ReadFormImageCallback (string Type, 
 			out IntPtr Content, 
-			[In, Out] ErrorInfo errorInfo, int dwUser)
+			ErrorInfo errorInfo, int dwUser)
 		{
 			// Content starts as zero so that every error path hands the engine a null image.
 			Content = IntPtr.Zero;
@@ -346,7 +348,7 @@ namespace DorreVik.WinForms.FormFix3
 		/// EventHandler error.
 		/// </summary>
 		private int WriteDataItemCallback (string Type, string Content,
-			[In, Out] ErrorInfo errorInfo, int dwUser)
+			ErrorInfo errorInfo, int dwUser)
 		{
 			try
 			{
