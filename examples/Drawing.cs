@@ -27,6 +27,18 @@ namespace DorreVik.Examples
 		}
 
 		/// <summary>
+		/// Writes lines of text in black, one under the other, in a font of the given pixel size.
+		/// </summary>
+		internal static void Text(Graphics graphics, float x, float y, float size, params string[] lines)
+		{
+			using (Font font = new Font(FontFamily.GenericSansSerif, size, GraphicsUnit.Pixel))
+			{
+				for (int i = 0; i < lines.Length; i++)
+					graphics.DrawString(lines[i], font, Brushes.Black, x, y + i * size * 1.6f);
+			}
+		}
+
+		/// <summary>
 		/// The 1 bpp copy of a bitmap: dark pixels black, the rest white.
 		/// </summary>
 		internal static Bitmap Bitonal(Bitmap source)

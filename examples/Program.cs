@@ -4,6 +4,7 @@ using System.IO;
 using System.Collections.Generic;
 using DorreVik.WinForms.FormDirector1;
 using DorreVik.WinForms.FormFix3;
+using DorreVik.WinForms.ScanFix5;
 
 namespace DorreVik.Examples
 {
@@ -24,8 +25,11 @@ namespace DorreVik.Examples
 				case "formfix":
 					FormFixExample();
 					return 0;
+				case "scanfix":
+					ScanFixExample(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "dorrevik-scanfix.png"));
+					return 0;
 				default:
-					Console.Error.WriteLine("usage: DorreVik.Examples formdirector|formfix");
+					Console.Error.WriteLine("usage: DorreVik.Examples formdirector|formfix|scanfix [png]");
 					return 2;
 			}
 		}
@@ -194,6 +198,43 @@ namespace DorreVik.Examples
 						g.DrawEllipse(pen, bubbles.X + column * 60 + 8, bubbles.Y + row * 40 + 6, 44, 28);
 			}
 			g.ResetTransform();
+		}
+	
+		/// <summary>
+		/// Draws a skewed, speckled page with a rule, despeckles and deskews it, removes the rule,
+		/// rescales it and saves it as a PNG.
+		/// </summary>
+		private static void ScanFixExample(string png)
+		{
+			using (ScanFix scanFix = new ScanFix())
+			using (Bitmap page = Drawing.Bitonal(Drawing.Page(850, 550, 150, g =>
+			{
+				g.RotateTransform(2.5f);
+				Drawing.Text(g, 60, 80, 24, "ScanFix cleans up scanned pages.", "It deskews them, removes specks", "and lines, and much more.");
+				g.FillRectangle(Brushes.Black, 60, 300, 600, 3);
+				g.ResetTransform();
+				Random random = new Random(1);
+				for (int i = 0; i < 150; i++)
+					g.FillRectangle(Brushes.Black, random.Next(850), random.Next(550), 2, 2);
+			})))
+			{
+				scanFix.FromBitmap(page);
+				Console.WriteLine("Loaded " + scanFix.ImageWidth + "x" + scanFix.ImageHeight + " at " + scanFix.HorizontalResolution.ToString("0") + " dpi");
+				DespeckleOptions despeckle = new DespeckleOptions();
+				despeckle.MinimumSize = 3;
+				Console.WriteLine("Despeckle: " + scanFix.Despeckle(despeckle).SpecksRemoved + " specks removed");
+				DeskewResults deskew = scanFix.Deskew();
+				Console.WriteLine("Deskew: skew " + deskew.RotationAngle.ToString("0.00") + " degrees, confidence " + deskew.Confidence);
+				LineRemovalResults lines = scanFix.RemoveLines();
+				Console.WriteLine("RemoveLines: " + lines.HorizontalLinesRemoved + " horizontal, " + lines.VerticalLinesRemoved + " vertical");
+				Console.WriteLine("DetectBlankPage: blank " + scanFix.DetectBlankPage().IsImageBlank);
+				scanFix.Rescale(100, 100);
+				using (Bitmap result = scanFix.ToBitmap())
+				{
+					result.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+					Console.WriteLine("Saved " + result.Width + "x" + result.Height + " at 100 dpi to " + png);
+				}
+			}
 		}
 	}
 }

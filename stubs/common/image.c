@@ -5,7 +5,22 @@
 #include "image.h"
 
 /* libgdiplus's flat API, as far as the workers use it. */
-typedef struct { uint32_t Width, Height; int32_t Stride; int32_t PixelFormat; void *Scan0; uintptr_t Reserved; } GdipBitmapData;
+/* libgdiplus's BitmapData: the public fields, then its own (palette, properties, resolution,
+ * flags, position), which its LockBits writes too. */
+typedef struct {
+    uint32_t Width, Height;
+    int32_t Stride;
+    int32_t PixelFormat;
+    void *Scan0;
+    uintptr_t Reserved;
+    void *palette;
+    int32_t propertyCount;
+    void *property;
+    float dpiHorz, dpiVert;
+    uint32_t imageFlags;
+    int32_t left, top, x, y, transparent;
+    uint8_t spare[64];
+} GdipBitmapData;
 typedef struct { int32_t X, Y, Width, Height; } GdipRect;
 typedef struct { uint32_t GdiplusVersion; void *DebugEventCallback; int32_t SuppressBackgroundThread; int32_t SuppressExternalCodecs; } GdipStartupInput;
 typedef struct { uint32_t Flags; uint32_t Count; uint32_t Entries[256]; } GdipPalette;
@@ -31,6 +46,12 @@ int GdipDisposeImage(void *image);
 #define GDIP_FORMAT_32BPP_ARGB 0x0026200A
 #define GDIP_LOCK_READ 1
 #define GDIP_LOCK_WRITE 2
+
+/* Leptonica's messages are not the workers' to print: their callers get errors instead. */
+__attribute__((constructor)) static void quiet_leptonica(void)
+{
+    setMsgSeverity(L_SEVERITY_NONE);
+}
 
 static void gdip_start(void)
 {
@@ -126,8 +147,9 @@ PIX *pix_from_dib(const void *hdib)
                 SET_DATA_BYTE(line, x, row[x]);
                 break;
             case 16: {
-                int v = row[2 * x] | (row[2 * x + 1] << 8);
-                composeRGBPixel(((v >> 10) & 31) * 255 / 31, ((v >> 5) & 31) * 255 / 31, (v & 31) * 255 / 31, line + x);
+                /* 5-bit channels widened the way GDI+ does it. */
+                int v = row[2 * x] | (row[2 * x + 1] << 8), r = (v >> 10) & 31, g = (v >> 5) & 31, b = v & 31;
+                composeRGBPixel((r << 3) | (r >> 2), (g << 3) | (g >> 2), (b << 3) | (b >> 2), line + x);
                 break;
             }
             default: {
@@ -274,7 +296,7 @@ PIX *pix_from_gdip(void *bitmap, float *xres, float *yres)
     int indexed = format == GDIP_FORMAT_4BPP || format == GDIP_FORMAT_8BPP;
     int depth = format == GDIP_FORMAT_1BPP ? 1 : format == GDIP_FORMAT_4BPP ? 4 : format == GDIP_FORMAT_8BPP ? 8 : 32;
     GdipRect rect = { 0, 0, (int32_t)w, (int32_t)height };
-    GdipBitmapData locked;
+    GdipBitmapData locked = { 0 };
     if (GdipBitmapLockBits(bitmap, &rect, GDIP_LOCK_READ, indexed ? format : GDIP_FORMAT_32BPP_ARGB, &locked) != 0)
         return NULL;
     PIX *pix = pixCreate((int)w, (int)height, depth);
@@ -338,7 +360,7 @@ void *gdip_from_pix(PIX *source, float xres, float yres)
             GdipSetImagePalette(bitmap, &palette);
         }
         GdipRect rect = { 0, 0, w, height };
-        GdipBitmapData locked;
+        GdipBitmapData locked = { 0 };
         if (GdipBitmapLockBits(bitmap, &rect, GDIP_LOCK_WRITE, format, &locked) == 0) {
             for (int y = 0; y < height; y++)
                 export_row(pix, y, (uint8_t *)locked.Scan0 + (intptr_t)y * locked.Stride);

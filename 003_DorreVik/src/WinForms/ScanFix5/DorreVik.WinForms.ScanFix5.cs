@@ -635,8 +635,8 @@ namespace DorreVik.WinForms.ScanFix5
 
 				// Palettized formats need the color table as well. Passing rgb1[0] by ref hands
 				// the worker a pointer to the start of the array, and the entry count tells it the
-				// length. The 24-bit path sends no palette.
-				if( numBitsPixel < 24 )
+				// length. The 16 and 24-bit path sends no palette; it passes the bit depth.
+				if( numBitsPixel < 16 )
 				{
 					RGBQUAD[] rgb1 = this.TranslateToGDIColorTable(bitmap.Palette);
 
@@ -1677,6 +1677,8 @@ namespace DorreVik.WinForms.ScanFix5
 
             if( retval == 0 )
 				throw ErrorHandler.HandleLibraryError(err);			
+            // The image now has the new resolution; the cached one follows it.
+            this.getDibResolution();
 
 		}
 
@@ -2062,6 +2064,8 @@ namespace DorreVik.WinForms.ScanFix5
 			// ref.
 			if( WorkerImports.WorkerExecuteEnhancements(ScanFixId, ref this.currentHdib, err) == 0 )
 				throw ErrorHandler.HandleLibraryError(err);
+			// A step such as Rescale may have changed the resolution; the cached one follows it.
+			this.getDibResolution();
 
 			this.ReadEnhancementResults(enhancements);
 			GC.KeepAlive(this);
