@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using DorreVik.WinForms.FormDirector1;
 using DorreVik.WinForms.FormFix3;
 using DorreVik.WinForms.ScanFix5;
+using DorreVik.WinForms.SmartZone1;
 
 namespace DorreVik.Examples
 {
@@ -28,8 +29,11 @@ namespace DorreVik.Examples
 				case "scanfix":
 					ScanFixExample(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "dorrevik-scanfix.png"));
 					return 0;
+				case "smartzone":
+					SmartZoneExample();
+					return 0;
 				default:
-					Console.Error.WriteLine("usage: DorreVik.Examples formdirector|formfix|scanfix [png]");
+					Console.Error.WriteLine("usage: DorreVik.Examples formdirector|formfix|scanfix [png]|smartzone");
 					return 2;
 			}
 		}
@@ -233,6 +237,31 @@ namespace DorreVik.Examples
 				{
 					result.Save(png, System.Drawing.Imaging.ImageFormat.Png);
 					Console.WriteLine("Saved " + result.Width + "x" + result.Height + " at 100 dpi to " + png);
+				}
+			}
+		}
+	
+		/// <summary>
+		/// Reads a drawn line of digits and letters, and prints each character with its
+		/// confidence (0 to 255) and its next best alternative.
+		/// </summary>
+		private static void SmartZoneExample()
+		{
+			using (SmartZone smartZone = new SmartZone())
+			using (Bitmap line = Drawing.Bitonal(Drawing.Page(600, 80, 300, g => Drawing.Text(g, 20, 20, 36, "Invoice 4711 due 2026"))))
+			{
+				smartZone.Reader.CharacterSet = CharacterSet.AlphaNumeric;
+				TextBlockResult block = smartZone.Reader.AnalyzeField(line);
+				Console.WriteLine("Text: \"" + block.Text + "\", confidence " + block.Confidence);
+				for (int i = 0; i < block.NumberTextLines; i++)
+				{
+					TextLineResult text = block.TextLine(i);
+					for (int j = 0; j < text.NumberCharacters; j++)
+					{
+						CharacterResult character = text.Character(j);
+						Console.WriteLine("  '" + character.Text + "' " + character.Confidence + " at " + character.Area +
+							(character.NumberResults > 1 ? ", else '" + character.AlternateText(1) + "'" : ""));
+					}
 				}
 			}
 		}

@@ -120,7 +120,7 @@ namespace DorreVik.WinForms.SmartZone1
 			}
 			else {
 				// Throws, so execution never reaches the result fill for unsupported formats.
-				ErrorHandler.HandleError((int) ErrorCodes.SMARTZONE_INVALID_BITMAP);
+				ErrorHandler.HandleError((int) ErrorCodes.SMARTZONE_ERROR_INVALID_BITMAP);
 			}
 
 			// Get the result from the OCR process
@@ -201,7 +201,7 @@ namespace DorreVik.WinForms.SmartZone1
 				}
 			}
 			else {
-				ErrorHandler.HandleError((int) ErrorCodes.SMARTZONE_INVALID_BITMAP);
+				ErrorHandler.HandleError((int) ErrorCodes.SMARTZONE_ERROR_INVALID_BITMAP);
 			}
 
 			// Get the result from the OCR process

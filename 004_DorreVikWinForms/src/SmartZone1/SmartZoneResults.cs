@@ -205,7 +205,7 @@ namespace DorreVik.WinForms.SmartZone1
 				case 8005:
 					break;
 				default:
-					Common.ErrorHandler.HandleError(ret);
+					ErrorHandler.HandleError(ret);
 					break;
 			}
 
@@ -227,7 +227,7 @@ namespace DorreVik.WinForms.SmartZone1
 				case 8005:
 					break;
 				default:
-					Common.ErrorHandler.HandleError(ret);
+					ErrorHandler.HandleError(ret);
 					break;
 			}
 
@@ -245,7 +245,7 @@ namespace DorreVik.WinForms.SmartZone1
 				// get the indexed string
 				ret = WorkerImports.WorkerGetCharacterText(SmartZoneId, index, out pString);
 				if (ret != 0)
-					Common.ErrorHandler.HandleError(ret);
+					ErrorHandler.HandleError(ret);
 
 				// The engine returns a pointer to a UTF-16 string, read here into a managed copy.
 				tempString = Marshal.PtrToStringUni(pString);
@@ -255,7 +255,7 @@ namespace DorreVik.WinForms.SmartZone1
 				// get the confidence for the indexed string
 				ret = WorkerImports.WorkerGetCharacterConfidence(SmartZoneId, index, out confidence);
 				if (ret != 0)
-					Common.ErrorHandler.HandleError(ret);
+					ErrorHandler.HandleError(ret);
 
 				// add result to collection of results
 				m_Strings.Add(tempString);
@@ -793,7 +793,7 @@ namespace DorreVik.WinForms.SmartZone1
 						ret = WorkerImports.WorkerSetCharacterSetLong(smartZoneId, charSet);
 				}
 				if (ret != 0)
-					Common.ErrorHandler.HandleError(ret);
+					ErrorHandler.HandleError(ret);
 				// Cleared only after a successful or handled call, so the next non-forced write is
 				// skipped.
 				m_Modified = false;
@@ -811,14 +811,14 @@ namespace DorreVik.WinForms.SmartZone1
 			bool isKnown;
 			ret = WorkerImports.WorkerCharacterSetIsKnown(smartZoneId, out isKnown);
 			if (ret != 0)
-				Common.ErrorHandler.HandleError(ret);
+				ErrorHandler.HandleError(ret);
 
 			if (isKnown)
 			{
 				int charSet;
 				ret = WorkerImports.WorkerGetCharacterSetType(smartZoneId, out charSet);
 				if (ret != 0)
-					Common.ErrorHandler.HandleError(ret);
+					ErrorHandler.HandleError(ret);
 				m_CharSet = DefineSet(charSet);
 			}
 
@@ -836,7 +836,7 @@ namespace DorreVik.WinForms.SmartZone1
 
 					WorkerImports.WorkerCharacterSetIsContained(smartZoneId, testChar, out isContained);
 					if (ret != 0)
-						Common.ErrorHandler.HandleError(ret);
+						ErrorHandler.HandleError(ret);
 				
 					if (isContained)
 						m_OnArray.SetValue (true, i);
