@@ -98,30 +98,29 @@ EXPORT int WorkerImportFromHdib(FdWorker *w, uint8_t **data, int *length, int *w
                   data, length, width, height, xres, yres);
 }
 
-EXPORT int WorkerExportToHbitmap(FdWorker *w, const uint8_t *data, int length, void **hbitmap)
+/* The image held in compressed data as an HBITMAP or an HDIB. */
+static int export(const uint8_t *data, int length, void **out, int hdib)
 {
     PIX *pix;
     float xres, yres;
-    (void)w;
     int result = decompress_pix(data, length, &pix, &xres, &yres);
     if (result != FD_OK)
         return result;
-    *hbitmap = gdip_from_pix(pix, xres, yres);
+    *out = hdib ? dib_from_pix(pix) : gdip_from_pix(pix, xres, yres);
     pixDestroy(&pix);
-    return *hbitmap ? FD_OK : FD_ERR_MEMORY;
+    return *out ? FD_OK : FD_ERR_MEMORY;
+}
+
+EXPORT int WorkerExportToHbitmap(FdWorker *w, const uint8_t *data, int length, void **hbitmap)
+{
+    (void)w;
+    return export(data, length, hbitmap, 0);
 }
 
 EXPORT int WorkerExportToHdib(FdWorker *w, const uint8_t *data, int length, void **hdib)
 {
-    PIX *pix;
-    float xres, yres;
     (void)w;
-    int result = decompress_pix(data, length, &pix, &xres, &yres);
-    if (result != FD_OK)
-        return result;
-    *hdib = dib_from_pix(pix);
-    pixDestroy(&pix);
-    return *hdib ? FD_OK : FD_ERR_MEMORY;
+    return export(data, length, hdib, 1);
 }
 
 /* The part of the image inside the rectangle; frees the PIX. */

@@ -99,16 +99,8 @@ float ff_units_per_inch(int unit)
 
 void ff_log(FfWorker *worker, const wchar16 *message)
 {
-    if (!ff_find(worker, KIND_WORKER) || !worker->debug || w16len(worker->logFile) == 0)
-        return;
-    char *path = w16_to_utf8(worker->logFile), *text = w16_to_utf8(message);
-    FILE *log = path ? fopen(path, "a") : NULL;
-    if (log) {
-        fprintf(log, "%s\n", text ? text : "");
-        fclose(log);
-    }
-    free(path);
-    free(text);
+    if (ff_find(worker, KIND_WORKER) && worker->debug)
+        append_line(worker->logFile, message);
 }
 
 static void destroy_worker(FfObject *object)

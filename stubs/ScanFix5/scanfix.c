@@ -5,7 +5,6 @@
  * refused), images in and out, and the direct calls of the operations; operations.c does the
  * image work with leptonica, batch.c the enhancement batch and its text form.
  */
-#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include "scanfix.h"
@@ -132,22 +131,15 @@ EXPORT int WorkerSetDebugLogFile(int id, const wchar16 *value, ErrorInfo *error)
     return SF_OK;
 }
 
-/* Writes a message to the log file when debugging, at or above the instance's error level. */
+/* Writes a message to the log file when debugging, where its level is one the error level reports
+ * (Detailed 0 reports all, Production 2 only its own). */
 EXPORT int WorkerLogMessage(int id, const wchar16 *message, int level, ErrorInfo *error)
 {
     Sf *sf = sf_instance(id, error);
     if (!sf)
         return SF_FAILED;
-    if (sf->debug && level <= sf->errorLevel && w16len(sf->logFile) > 0) {
-        char *path = w16_to_utf8(sf->logFile), *text = w16_to_utf8(message);
-        FILE *log = path ? fopen(path, "a") : NULL;
-        if (log) {
-            fprintf(log, "%s\n", text ? text : "");
-            fclose(log);
-        }
-        free(path);
-        free(text);
-    }
+    if (sf->debug && level >= sf->errorLevel)
+        append_line(sf->logFile, message);
     return SF_OK;
 }
 
@@ -181,24 +173,13 @@ static int no_image(ErrorInfo *error)
 static DibHeader *dib_of_rows(int bpp, int width, int height, int stride, const uint8_t *rows, int colors,
                               const Rgb *palette, int xres, int yres)
 {
-    size_t dibStride = ((size_t)width * bpp + 31) / 32 * 4, bytes = ((size_t)width * bpp + 7) / 8;
-    DibHeader *h = calloc(1, sizeof(DibHeader) + (size_t)colors * 4 + dibStride * height);
+    DibHeader *h = dib_create(width, height, bpp, colors, (float)xres, (float)yres);
     if (!h)
         return NULL;
-    h->biSize = sizeof(DibHeader);
-    h->biWidth = width;
-    h->biHeight = height;
-    h->biPlanes = 1;
-    h->biBitCount = (uint16_t)bpp;
-    h->biSizeImage = (uint32_t)(dibStride * height);
-    h->biXPelsPerMeter = ppm_from_dpi((float)xres);
-    h->biYPelsPerMeter = ppm_from_dpi((float)yres);
-    h->biClrUsed = (uint32_t)colors;
-    uint8_t *bits = (uint8_t *)(h + 1) + (size_t)colors * 4;
     if (colors)
-        memcpy(h + 1, palette, (size_t)colors * 4);
+        memcpy(DIB_PALETTE(h), palette, (size_t)colors * 4);
     for (int y = 0; y < height; y++)
-        memcpy(bits + (size_t)(height - 1 - y) * dibStride, rows + (intptr_t)y * stride, bytes);
+        memcpy(DIB_BITS(h) + (size_t)(height - 1 - y) * DIB_STRIDE(h), rows + (intptr_t)y * stride, ((size_t)width * bpp + 7) / 8);
     return h;
 }
 

@@ -240,36 +240,42 @@ static void export_row(PIX *pix, int y, uint8_t *row)
         row[k] = (uint8_t)(invert ? ~GET_DATA_BYTE(line, k) : GET_DATA_BYTE(line, k));
 }
 
+DibHeader *dib_create(int width, int height, int bpp, int colors, float xdpi, float ydpi)
+{
+    size_t stride = ((size_t)width * bpp + 31) / 32 * 4;
+    DibHeader *h = calloc(1, sizeof(DibHeader) + (size_t)colors * 4 + stride * height);
+    if (h) {
+        h->biSize = sizeof(DibHeader);
+        h->biWidth = width;
+        h->biHeight = height;
+        h->biPlanes = 1;
+        h->biBitCount = (uint16_t)bpp;
+        h->biSizeImage = (uint32_t)(stride * height);
+        h->biXPelsPerMeter = ppm_from_dpi(xdpi);
+        h->biYPelsPerMeter = ppm_from_dpi(ydpi);
+        h->biClrUsed = (uint32_t)colors;
+    }
+    return h;
+}
+
 void *dib_from_pix(PIX *source)
 {
     PIX *pix = pix_for_export(source);
     if (!pix)
         return NULL;
-    int w = pixGetWidth(pix), height = pixGetHeight(pix), d = pixGetDepth(pix);
-    int bpp = d == 32 ? 24 : d;
+    int height = pixGetHeight(pix), d = pixGetDepth(pix);
     uint8_t rgb[256 * 3];
     int colors = export_palette(pix, rgb);
-    size_t stride = ((size_t)w * bpp + 31) / 32 * 4;
-    DibHeader *h = calloc(1, sizeof(DibHeader) + (size_t)colors * 4 + stride * height);
+    DibHeader *h = dib_create(pixGetWidth(pix), height, d == 32 ? 24 : d, colors, (float)pixGetXRes(pix), (float)pixGetYRes(pix));
     if (h) {
-        h->biSize = sizeof(DibHeader);
-        h->biWidth = w;
-        h->biHeight = height;
-        h->biPlanes = 1;
-        h->biBitCount = (uint16_t)bpp;
-        h->biSizeImage = (uint32_t)(stride * height);
-        h->biXPelsPerMeter = ppm_from_dpi((float)pixGetXRes(pix));
-        h->biYPelsPerMeter = ppm_from_dpi((float)pixGetYRes(pix));
-        h->biClrUsed = (uint32_t)colors;
-        uint8_t *pal = (uint8_t *)(h + 1);
+        uint8_t *pal = DIB_PALETTE(h);
         for (int i = 0; i < colors; i++) {
             pal[4 * i] = rgb[3 * i + 2];
             pal[4 * i + 1] = rgb[3 * i + 1];
             pal[4 * i + 2] = rgb[3 * i];
         }
-        uint8_t *bits = pal + (size_t)colors * 4;
         for (int y = 0; y < height; y++)
-            export_row(pix, y, bits + (size_t)(height - 1 - y) * stride);
+            export_row(pix, y, DIB_BITS(h) + (size_t)(height - 1 - y) * DIB_STRIDE(h));
     }
     pixDestroy(&pix);
     return h;

@@ -27,6 +27,12 @@ typedef struct {
 
 /* 1, 4, 8, 16 (555), 24 or 32 bpp DIB -> PIX of depth 1, 4 or 8 (palette), 8 (gray) or 32. */
 PIX *pix_from_dib(const void *hdib);
+/* A new zeroed DIB with its header filled, its palette and rows still to write; NULL when out of memory. */
+DibHeader *dib_create(int width, int height, int bpp, int colors, float xdpi, float ydpi);
+/* Where the palette and the rows of a DIB start. */
+#define DIB_PALETTE(h) ((uint8_t *)((h) + 1))
+#define DIB_BITS(h) (DIB_PALETTE(h) + (size_t)(h)->biClrUsed * 4)
+#define DIB_STRIDE(h) (((size_t)(h)->biWidth * (h)->biBitCount + 31) / 32 * 4)
 /* PIX -> DIB of 1, 4 or 8 bpp (with palette) or 24 bpp; NULL when out of memory. */
 void *dib_from_pix(PIX *pix);
 /* Bytes of a DIB from its header to the end of its rows. */

@@ -1,4 +1,5 @@
 /* Text helpers of the stand-in workers (see worker.h). */
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include "worker.h"
@@ -97,4 +98,18 @@ wchar16 *bstr_from_w16(const wchar16 *s)
         memcpy(p + 4, s, n * 2);
     memset(p + 4 + n * 2, 0, 2);
     return (wchar16 *)(p + 4);
+}
+
+void append_line(const wchar16 *file, const wchar16 *text)
+{
+    if (w16len(file) == 0)
+        return;
+    char *path = w16_to_utf8(file), *line = w16_to_utf8(text);
+    FILE *log = path ? fopen(path, "a") : NULL;
+    if (log) {
+        fprintf(log, "%s\n", line ? line : "");
+        fclose(log);
+    }
+    free(path);
+    free(line);
 }

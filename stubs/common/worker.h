@@ -19,6 +19,8 @@ wchar16 *w16dup(const wchar16 *s);
 /* UTF-8 <-> UTF-16; the results are malloc'd and null-terminated. */
 char *w16_to_utf8(const wchar16 *s);
 wchar16 *utf8_to_w16(const char *s);
+/* Appends a line to the named file; nothing where no file is named. */
+void append_line(const wchar16 *file, const wchar16 *text);
 /* A BSTR that Mono frees: the 4-byte byte length before the text, the pointer to the text. */
 wchar16 *bstr_from_w16(const wchar16 *s);
 
