@@ -102,6 +102,13 @@ namespace DorreVik.Tests
 				Reader reader = smartZone.Reader;
 				reader.CharacterSet = CharacterSet.Digits;
 				Assert.DoesNotContain("A", reader.AnalyzeField(page).TextLine(0).Text);
+				CharacterSet custom = new CharacterSet(CharacterSet.UpperCase);
+				custom.Remove("B");
+				reader.CharacterSet = custom;
+				string upper = reader.AnalyzeField(page).TextLine(0).Text;
+				Assert.Contains("A", upper);
+				Assert.DoesNotContain("B", upper);
+				Assert.DoesNotContain("1", upper);
 
 				reader.CharacterSet = CharacterSet.AllCharacters;
 				reader.Segmentation.DetectSpaces = false;

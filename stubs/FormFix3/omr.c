@@ -562,7 +562,7 @@ EXPORT int WorkerOMRProcessor_WriteToStream(void *object, wchar16 **stream, Erro
 }
 
 /* Sets a text setting from the stream's value of a key. */
-static int read_text(FfOmr *o, const char *text, const char *key, wchar16 **field, ErrorInfo *error)
+static int read_text(const char *text, const char *key, wchar16 **field, ErrorInfo *error)
 {
     char *value = text_get(text, key);
     wchar16 *value16 = value ? utf8_to_w16(value) : NULL;
@@ -600,13 +600,13 @@ EXPORT int WorkerOMRProcessor_ReadFromStream(void *object, const wchar16 *stream
                  WorkerOMRProcessor_SetAnalysisComparisonMethod(o, (int)comparison, error) ||
                  WorkerOMRProcessor_SetBubbleShape(o, (int)shape, error) ||
                  WorkerOMRProcessor_SetOrientation(o, (int)orientation, error) ||
-                 read_text(o, text, "UnmarkedSegmentResult", &o->unmarked, error) ||
-                 read_text(o, text, "MultiMarkDelimiter", &o->delimiter, error) ||
+                 read_text(text, "UnmarkedSegmentResult", &o->unmarked, error) ||
+                 read_text(text, "MultiMarkDelimiter", &o->delimiter, error) ||
                  WorkerOMRProcessor_SetNumSegmentsAndNumSegmentBubblesCounts(o, (int)grid[0], (int)grid[1], error);
     for (int i = 0; result == FF_OK && i < o->segments * o->bubbles; i++) {
         char key[32];
         sprintf(key, "Bubble%d", i);
-        result = read_text(o, text, key, &o->values[i], error);
+        result = read_text(text, key, &o->values[i], error);
     }
     free(text);
     return result;
