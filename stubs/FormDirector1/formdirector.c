@@ -65,17 +65,22 @@ EXPORT int WorkerSetDesignRun(FdWorker *w, int (*designRun)(void *), void *user)
     return 0;
 }
 
-EXPORT int WorkerGetDebug(FdWorker *w, int *pVal)
-{
-    *pVal = w->debug;
-    return 0;
-}
+/* Getters and setters of the worker's int settings. */
+#define SETTING(getter, setter, field)                \
+    EXPORT int getter(FdWorker *w, int *pVal)         \
+    {                                                 \
+        *pVal = w->field;                             \
+        return 0;                                     \
+    }                                                 \
+    EXPORT int setter(FdWorker *w, int val)           \
+    {                                                 \
+        w->field = val;                               \
+        return 0;                                     \
+    }
 
-EXPORT int WorkerSetDebug(FdWorker *w, int val)
-{
-    w->debug = val;
-    return 0;
-}
+SETTING(WorkerGetDebug, WorkerSetDebug, debug)
+SETTING(WorkerGetErrorLevel, WorkerSetErrorLevel, errorLevel)
+SETTING(WorkerGetEvalMode, WorkerSetEvalMode, evalMode)
 
 EXPORT int WorkerGetDebugLogFile(FdWorker *w, wchar16 **pVal)
 {
@@ -85,36 +90,7 @@ EXPORT int WorkerGetDebugLogFile(FdWorker *w, wchar16 **pVal)
 
 EXPORT int WorkerSetDebugLogFile(FdWorker *w, const wchar16 *val)
 {
-    wchar16 *copy = w16dup(val);
-    if (!copy)
-        return FD_ERR_MEMORY;
-    free(w->logFile);
-    w->logFile = copy;
-    return 0;
-}
-
-EXPORT int WorkerGetErrorLevel(FdWorker *w, int *pVal)
-{
-    *pVal = w->errorLevel;
-    return 0;
-}
-
-EXPORT int WorkerSetErrorLevel(FdWorker *w, int val)
-{
-    w->errorLevel = val;
-    return 0;
-}
-
-EXPORT int WorkerGetEvalMode(FdWorker *w, int *pVal)
-{
-    *pVal = w->evalMode;
-    return 0;
-}
-
-EXPORT int WorkerSetEvalMode(FdWorker *w, int mode)
-{
-    w->evalMode = mode;
-    return 0;
+    return w16_replace(&w->logFile, val) ? 0 : FD_ERR_MEMORY;
 }
 
 /* No key exists: every unlock is refused. */

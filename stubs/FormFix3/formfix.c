@@ -74,6 +74,11 @@ int ff_fail(ErrorInfo *error, int number, const char *message)
     return FF_FAILED;
 }
 
+int ff_set_text(wchar16 **field, const wchar16 *value, ErrorInfo *error)
+{
+    return w16_replace(field, value) ? FF_OK : ff_fail(error, ERR_OUT_OF_MEMORY, "Out of memory.");
+}
+
 int ff_fail_from(ErrorInfo *error, ErrorInfo *callbackError)
 {
     if (error) {
@@ -227,14 +232,7 @@ EXPORT int WorkerGetDebugLogFile(FfWorker *worker, wchar16 **value, ErrorInfo *e
 
 EXPORT int WorkerSetDebugLogFile(FfWorker *worker, const wchar16 *value, ErrorInfo *error)
 {
-    if (!worker_of(worker, error))
-        return FF_FAILED;
-    wchar16 *copy = w16dup(value);
-    if (!copy)
-        return ff_fail(error, ERR_OUT_OF_MEMORY, "Out of memory.");
-    free(worker->logFile);
-    worker->logFile = copy;
-    return FF_OK;
+    return worker_of(worker, error) ? ff_set_text(&worker->logFile, value, error) : FF_FAILED;
 }
 
 EXPORT int WorkerLogMessage(FfWorker *worker, const wchar16 *message, int32_t value, ErrorInfo *error)

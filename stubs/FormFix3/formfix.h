@@ -113,6 +113,8 @@ void *ff_find(const void *pointer, int kind);
 /* Unlists and frees an object. */
 void ff_delete(FfObject *object);
 
+/* Puts a copy of the text in place of the field's, or fails out of memory. */
+int ff_set_text(wchar16 **field, const wchar16 *value, ErrorInfo *error);
 /* Fills the ErrorInfo and returns FF_FAILED. */
 int ff_fail(ErrorInfo *error, int number, const char *message);
 /* Moves a callback's error into the caller's ErrorInfo and returns FF_FAILED. */

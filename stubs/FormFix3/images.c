@@ -581,12 +581,5 @@ EXPORT int WorkerFormModel_GetName(FfModel *object, wchar16 **name, ErrorInfo *e
 EXPORT int WorkerFormModel_SetName(FfModel *object, const wchar16 *name, ErrorInfo *error)
 {
     FfModel *model = model_of(object, error);
-    if (!model)
-        return FF_FAILED;
-    wchar16 *copy = w16dup(name);
-    if (!copy)
-        return ff_fail(error, ERR_OUT_OF_MEMORY, "Out of memory.");
-    free(model->name);
-    model->name = copy;
-    return FF_OK;
+    return model ? ff_set_text(&model->name, name, error) : FF_FAILED;
 }

@@ -77,16 +77,6 @@ static FfOmr *omr_of(void *pointer, ErrorInfo *error)
     return o;
 }
 
-static int set_text(wchar16 **field, const wchar16 *value, ErrorInfo *error)
-{
-    wchar16 *copy = w16dup(value);
-    if (!copy)
-        return ff_fail(error, ERR_OUT_OF_MEMORY, "Out of memory.");
-    free(*field);
-    *field = copy;
-    return FF_OK;
-}
-
 /* Copies text into a caller's buffer of size characters, cut to fit. */
 static void copy_out(wchar16 *buffer, int size, const wchar16 *text)
 {
@@ -251,7 +241,7 @@ EXPORT int WorkerOMRProcessor_SetSegmentBubbleValue(void *object, int32_t segmen
     FfOmr *o = omr_of(object, error);
     if (!o || check_bubble(o, segment, bubble, error) != FF_OK)
         return FF_FAILED;
-    return set_text(&o->values[segment * o->bubbles + bubble], value, error);
+    return ff_set_text(&o->values[segment * o->bubbles + bubble], value, error);
 }
 
 EXPORT int WorkerOMRProcessor_GetSegmentBubbleValue(void *object, int32_t segment, int32_t bubble, wchar16 *value, int32_t size, ErrorInfo *error)
@@ -266,7 +256,7 @@ EXPORT int WorkerOMRProcessor_GetSegmentBubbleValue(void *object, int32_t segmen
 EXPORT int WorkerOMRProcessor_SetUnmarkedSegmentResultValue(void *object, const wchar16 *value, ErrorInfo *error)
 {
     FfOmr *o = omr_of(object, error);
-    return o ? set_text(&o->unmarked, value, error) : FF_FAILED;
+    return o ? ff_set_text(&o->unmarked, value, error) : FF_FAILED;
 }
 
 EXPORT int WorkerOMRProcessor_GetUnmarkedSegmentResultValue(void *object, wchar16 *value, int32_t size, ErrorInfo *error)
@@ -281,7 +271,7 @@ EXPORT int WorkerOMRProcessor_GetUnmarkedSegmentResultValue(void *object, wchar1
 EXPORT int WorkerOMRProcessor_SetMultiMarkDelimiter(void *object, const wchar16 *value, ErrorInfo *error)
 {
     FfOmr *o = omr_of(object, error);
-    return o ? set_text(&o->delimiter, value, error) : FF_FAILED;
+    return o ? ff_set_text(&o->delimiter, value, error) : FF_FAILED;
 }
 
 EXPORT int WorkerOMRProcessor_GetMultiMarkDelimiter(void *object, wchar16 *value, int32_t size, ErrorInfo *error)
@@ -566,7 +556,7 @@ static int read_text(const char *text, const char *key, wchar16 **field, ErrorIn
 {
     char *value = text_get(text, key);
     wchar16 *value16 = value ? utf8_to_w16(value) : NULL;
-    int result = value16 ? set_text(field, value16, error) : FF_OK;
+    int result = value16 ? ff_set_text(field, value16, error) : FF_OK;
     free(value);
     free(value16);
     return result;

@@ -123,12 +123,9 @@ EXPORT int WorkerGetDebugLogFile(int id, wchar16 **value)
 EXPORT int WorkerSetDebugLogFile(int id, const wchar16 *value, ErrorInfo *error)
 {
     Sf *sf = sf_instance(id, error);
-    wchar16 *copy = sf ? w16dup(value) : NULL;
-    if (!copy)
-        return sf ? sf_fail(error, SF_ERR_MEMORY, "Out of memory.") : SF_FAILED;
-    free(sf->logFile);
-    sf->logFile = copy;
-    return SF_OK;
+    if (!sf)
+        return SF_FAILED;
+    return w16_replace(&sf->logFile, value) ? SF_OK : sf_fail(error, SF_ERR_MEMORY, "Out of memory.");
 }
 
 /* Writes a message to the log file when debugging, where its level is one the error level reports

@@ -46,11 +46,8 @@ const char *sz_predefined_set(int code)
 
 static int set_characters(Sz *sz, int type, const wchar16 *characters)
 {
-    wchar16 *copy = w16dup(characters);
-    if (!copy)
+    if (!w16_replace(&sz->characterSet, characters))
         return SZ_ERR_MEMORY;
-    free(sz->characterSet);
-    sz->characterSet = copy;
     sz->characterSetType = type;
     return SZ_OK;
 }
@@ -175,12 +172,9 @@ EXPORT int WorkerGetDebugLogFile(int id, wchar16 **value)
 EXPORT int WorkerSetDebugLogFile(int id, const wchar16 *value)
 {
     Sz *sz = sz_instance(id);
-    wchar16 *copy = sz ? w16dup(value) : NULL;
-    if (!copy)
-        return sz ? SZ_ERR_MEMORY : SZ_ERR_PARAMETER;
-    free(sz->logFile);
-    sz->logFile = copy;
-    return SZ_OK;
+    if (!sz)
+        return SZ_ERR_PARAMETER;
+    return w16_replace(&sz->logFile, value) ? SZ_OK : SZ_ERR_MEMORY;
 }
 
 EXPORT int WorkerGetArea(int id, int32_t *x, int32_t *y, int32_t *width, int32_t *height)

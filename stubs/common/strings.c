@@ -25,6 +25,16 @@ wchar16 *w16dup(const wchar16 *s)
     return d;
 }
 
+int w16_replace(wchar16 **field, const wchar16 *value)
+{
+    wchar16 *copy = w16dup(value);
+    if (!copy)
+        return 0;
+    free(*field);
+    *field = copy;
+    return 1;
+}
+
 char *w16_to_utf8(const wchar16 *s)
 {
     size_t n = w16len(s), o = 0;

@@ -16,6 +16,8 @@ typedef uint16_t wchar16;
 
 size_t w16len(const wchar16 *s);
 wchar16 *w16dup(const wchar16 *s);
+/* Puts a copy of the text in place of the field's, freeing the old; 0 when out of memory. */
+int w16_replace(wchar16 **field, const wchar16 *value);
 /* UTF-8 <-> UTF-16; the results are malloc'd and null-terminated. */
 char *w16_to_utf8(const wchar16 *s);
 wchar16 *utf8_to_w16(const char *s);
