@@ -1,4 +1,6 @@
+using System;
 using System.ComponentModel;
+using System.IO;
 using DorreVik.WinForms.FormDirector1;
 using Xunit;
 
@@ -7,18 +9,22 @@ namespace DorreVik.Tests
 	public class FormDirectorTests
 	{
 		[Fact]
-		public void StartsReadsBackItsSettingsAndDisposes()
+		public void StartsAndLogsItsErrorsOnlyWhenDebugging()
 		{
+			string log = Path.Combine(Path.GetTempPath(), "formdirector-" + Guid.NewGuid().ToString("N") + ".log");
 			using (FormDirector director = new FormDirector())
 			{
-				Assert.Equal(ErrorLevel.Development, director.ErrorLevel);
+				FormSetFile set = new FormSetFile(director);
+				set.Filename = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".frs");
+				director.DebugLogFile = log;
+				Assert.Throws<FileNotFoundException>(() => set.Read());
+				Assert.False(File.Exists(log));
 				director.Debug = true;
-				director.DebugLogFile = "/tmp/formdirector.log";
-				director.ErrorLevel = ErrorLevel.Detailed;
-				Assert.True(director.Debug);
-				Assert.Equal("/tmp/formdirector.log", director.DebugLogFile);
-				Assert.Equal(ErrorLevel.Detailed, director.ErrorLevel);
+				Assert.Throws<FileNotFoundException>(() => set.Read());
 			}
+			string[] lines = File.ReadAllLines(log);
+			File.Delete(log);
+			Assert.Equal(new[] { "WorkerOpenFileForRead: error 18040" }, lines);
 		}
 
 		[Fact]

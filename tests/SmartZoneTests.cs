@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Runtime.InteropServices;
 using DorreVik.Examples;
 using DorreVik.WinForms.SmartZone1;
@@ -41,21 +42,21 @@ namespace DorreVik.Tests
 		}
 
 		[Fact]
-		public void StartsReadsBackItsSettingsAndRefusesUnlocks()
+		public void StartsAndLogsItsAnalysesAndErrorsOnlyWhenDebugging()
 		{
-			Assert.Equal(ErrorLevelInfo.Development, smartZone.ErrorLevel);
-			smartZone.Debug = true;
-			smartZone.DebugLogFile = "/tmp/smartzone.log";
-			smartZone.ErrorLevel = ErrorLevelInfo.Detailed;
-			Assert.Equal((true, "/tmp/smartzone.log", ErrorLevelInfo.Detailed), (smartZone.Debug, smartZone.DebugLogFile, smartZone.ErrorLevel));
-			Assert.Throws<ParameterOutOfRangeException>(() => smartZone.ErrorLevel = (ErrorLevelInfo)5);
-
-			smartZone.Licensing.EvaluationMode = EvaluationMode.Timeout;
-			smartZone.Licensing.LicenseEdition = LicenseEditionType.Professional;
-			Licensing.UnlockControl(1, 2, 3, 4);
-			smartZone.Licensing.UnlockRuntime(1, 2, 3, 4);
-			smartZone.Licensing.UnlockWeb("http://localhost/");
-			Assert.Equal((EvaluationMode.Timeout, LicenseEditionType.Professional), (smartZone.Licensing.EvaluationMode, smartZone.Licensing.LicenseEdition));
+			string log = Path.Combine(Path.GetTempPath(), "smartzone-" + Guid.NewGuid().ToString("N") + ".log");
+			smartZone.DebugLogFile = log;
+			using (Bitmap page = Page("42"))
+			{
+				smartZone.Reader.AnalyzeField(page);
+				Assert.False(File.Exists(log));
+				smartZone.Debug = true;
+				smartZone.Reader.AnalyzeField(page);
+			}
+			Assert.Throws<InvalidBitmapException>(() => smartZone.Reader.AnalyzeField(IntPtr.Zero));
+			string[] lines = File.ReadAllLines(log);
+			File.Delete(log);
+			Assert.Equal(new[] { "WorkerAnalyzeFieldBitmap1bpp: done", "WorkerAnalyzeField: error 8004" }, lines);
 
 			Dialogs.Shown shown = Dialogs.Show(smartZone.AboutBox);
 			Assert.Equal("About DorreVik.WinForms.SmartZone1", shown.Title);

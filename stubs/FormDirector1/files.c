@@ -78,25 +78,25 @@ static int open_file(const wchar16 *filename, FdFile **fileHandle, int fileType,
 
 EXPORT int WorkerOpenFileForRead(FdWorker *w, const wchar16 *filename, FdFile **fileHandle, int safetyLevel, int fileType)
 {
-    (void)w; (void)safetyLevel;
-    return open_file(filename, fileHandle, fileType, 0);
+    (void)safetyLevel;
+    return FD_REPORT(w, open_file(filename, fileHandle, fileType, 0));
 }
 
 EXPORT int WorkerOpenFileForReadWrite(FdWorker *w, const wchar16 *filename, FdFile **fileHandle, int safetyLevel, int fileType)
 {
-    (void)w; (void)safetyLevel;
-    return open_file(filename, fileHandle, fileType, 1);
+    (void)safetyLevel;
+    return FD_REPORT(w, open_file(filename, fileHandle, fileType, 1));
 }
 
 EXPORT int WorkerCloseFile(FdWorker *w, FdFile *file)
 {
     if (!file)
-        return FD_ERR_CLOSE;
+        return FD_REPORT(w, FD_ERR_CLOSE);
     if (w->writer == file)
         w->writer = NULL;
     int result = fclose(file->fp) == 0 ? FD_OK : FD_ERR_CLOSE;
     free(file);
-    return result;
+    return FD_REPORT(w, result);
 }
 
 /* ---- Writing ---- */
@@ -192,78 +192,78 @@ static int data_item(FdWorker *w, const char *element, const wchar16 *type, cons
 EXPORT int WorkerSetWriterFileHandle(FdWorker *w, FdFile *file)
 {
     w->writer = file;
-    return file ? FD_OK : FD_ERR_NOT_LOCKED;
+    return FD_REPORT(w, file ? FD_OK : FD_ERR_NOT_LOCKED);
 }
 
-EXPORT int WorkerBeginFormSetFile(FdWorker *w, const wchar16 *name) { return begin_root(w, "FormSet", FD_FORMSET_FILE, name); }
-EXPORT int WorkerEndFormSetFile(FdWorker *w) { return end(w, "FormSet"); }
-EXPORT int WorkerBeginFormSetFormDefinitionCollection(FdWorker *w) { return begin(w, "FormDefinitions"); }
-EXPORT int WorkerEndFormSetFormDefinitionCollection(FdWorker *w) { return end(w, "FormDefinitions"); }
-EXPORT int WorkerBeginFormSetOperationCollection(FdWorker *w) { return begin(w, "Operations"); }
-EXPORT int WorkerWriteFormSetOperation(FdWorker *w, const wchar16 *type, const wchar16 *content) { return data_item(w, "Operation", type, content); }
-EXPORT int WorkerEndFormSetOperationCollection(FdWorker *w) { return end(w, "Operations"); }
-EXPORT int WorkerWriteFormSetIdentification(FdWorker *w, const wchar16 *type, const wchar16 *content) { return data_item(w, "Identification", type, content); }
-EXPORT int WorkerBeginFormSetOtherDataItemCollection(FdWorker *w) { return begin(w, "OtherDataItems"); }
-EXPORT int WorkerWriteFormSetOtherDataItem(FdWorker *w, const wchar16 *type, const wchar16 *content) { return data_item(w, "OtherDataItem", type, content); }
-EXPORT int WorkerEndFormSetOtherDataItemCollection(FdWorker *w) { return end(w, "OtherDataItems"); }
+EXPORT int WorkerBeginFormSetFile(FdWorker *w, const wchar16 *name) { return FD_REPORT(w, begin_root(w, "FormSet", FD_FORMSET_FILE, name)); }
+EXPORT int WorkerEndFormSetFile(FdWorker *w) { return FD_REPORT(w, end(w, "FormSet")); }
+EXPORT int WorkerBeginFormSetFormDefinitionCollection(FdWorker *w) { return FD_REPORT(w, begin(w, "FormDefinitions")); }
+EXPORT int WorkerEndFormSetFormDefinitionCollection(FdWorker *w) { return FD_REPORT(w, end(w, "FormDefinitions")); }
+EXPORT int WorkerBeginFormSetOperationCollection(FdWorker *w) { return FD_REPORT(w, begin(w, "Operations")); }
+EXPORT int WorkerWriteFormSetOperation(FdWorker *w, const wchar16 *type, const wchar16 *content) { return FD_REPORT(w, data_item(w, "Operation", type, content)); }
+EXPORT int WorkerEndFormSetOperationCollection(FdWorker *w) { return FD_REPORT(w, end(w, "Operations")); }
+EXPORT int WorkerWriteFormSetIdentification(FdWorker *w, const wchar16 *type, const wchar16 *content) { return FD_REPORT(w, data_item(w, "Identification", type, content)); }
+EXPORT int WorkerBeginFormSetOtherDataItemCollection(FdWorker *w) { return FD_REPORT(w, begin(w, "OtherDataItems")); }
+EXPORT int WorkerWriteFormSetOtherDataItem(FdWorker *w, const wchar16 *type, const wchar16 *content) { return FD_REPORT(w, data_item(w, "OtherDataItem", type, content)); }
+EXPORT int WorkerEndFormSetOtherDataItemCollection(FdWorker *w) { return FD_REPORT(w, end(w, "OtherDataItems")); }
 
 EXPORT int WorkerWriteFormSetFormDefinition(FdWorker *w, const wchar16 *content)
 {
     if (!w->writer)
-        return FD_ERR_NOT_LOCKED;
+        return FD_REPORT(w, FD_ERR_NOT_LOCKED);
     indent(w);
     fputs("<FormDefinition filename=\"", w->writer->fp);
     put_escaped(w->writer->fp, content, 1);
     fputs("\"/>\n", w->writer->fp);
-    return written(w);
+    return FD_REPORT(w, written(w));
 }
 
-EXPORT int WorkerBeginFormFile(FdWorker *w, const wchar16 *name) { return begin_root(w, "Form", FD_FORM_FILE, name); }
-EXPORT int WorkerEndFormFile(FdWorker *w) { return end(w, "Form"); }
-EXPORT int WorkerBeginFormFieldCollection(FdWorker *w) { return begin(w, "Fields"); }
-EXPORT int WorkerEndFormFieldCollection(FdWorker *w) { return end(w, "Fields"); }
-EXPORT int WorkerWriteFormFieldConstruction(FdWorker *w, const wchar16 *type, const wchar16 *content) { return data_item(w, "Construction", type, content); }
-EXPORT int WorkerBeginFormFieldOperationCollection(FdWorker *w) { return begin(w, "Operations"); }
-EXPORT int WorkerWriteFormFieldOperation(FdWorker *w, const wchar16 *type, const wchar16 *content) { return data_item(w, "Operation", type, content); }
-EXPORT int WorkerEndFormFieldOperationCollection(FdWorker *w) { return end(w, "Operations"); }
-EXPORT int WorkerBeginFormFieldOtherDataItemCollection(FdWorker *w) { return begin(w, "OtherDataItems"); }
-EXPORT int WorkerWriteFormFieldOtherDataItem(FdWorker *w, const wchar16 *type, const wchar16 *content) { return data_item(w, "OtherDataItem", type, content); }
-EXPORT int WorkerEndFormFieldOtherDataItemCollection(FdWorker *w) { return end(w, "OtherDataItems"); }
-EXPORT int WorkerEndFormField(FdWorker *w) { return end(w, "Field"); }
-EXPORT int WorkerBeginFormTemplateImageCollection(FdWorker *w) { return begin(w, "TemplateImages"); }
-EXPORT int WorkerEndFormTemplateImageCollection(FdWorker *w) { return end(w, "TemplateImages"); }
-EXPORT int WorkerBeginFormOperationCollection(FdWorker *w) { return begin(w, "Operations"); }
-EXPORT int WorkerWriteFormOperation(FdWorker *w, const wchar16 *type, const wchar16 *content) { return data_item(w, "Operation", type, content); }
-EXPORT int WorkerEndFormOperationCollection(FdWorker *w) { return end(w, "Operations"); }
-EXPORT int WorkerBeginFormOtherDataItemCollection(FdWorker *w) { return begin(w, "OtherDataItems"); }
-EXPORT int WorkerWriteFormOtherDataItem(FdWorker *w, const wchar16 *type, const wchar16 *content) { return data_item(w, "OtherDataItem", type, content); }
-EXPORT int WorkerEndFormOtherDataItemCollection(FdWorker *w) { return end(w, "OtherDataItems"); }
+EXPORT int WorkerBeginFormFile(FdWorker *w, const wchar16 *name) { return FD_REPORT(w, begin_root(w, "Form", FD_FORM_FILE, name)); }
+EXPORT int WorkerEndFormFile(FdWorker *w) { return FD_REPORT(w, end(w, "Form")); }
+EXPORT int WorkerBeginFormFieldCollection(FdWorker *w) { return FD_REPORT(w, begin(w, "Fields")); }
+EXPORT int WorkerEndFormFieldCollection(FdWorker *w) { return FD_REPORT(w, end(w, "Fields")); }
+EXPORT int WorkerWriteFormFieldConstruction(FdWorker *w, const wchar16 *type, const wchar16 *content) { return FD_REPORT(w, data_item(w, "Construction", type, content)); }
+EXPORT int WorkerBeginFormFieldOperationCollection(FdWorker *w) { return FD_REPORT(w, begin(w, "Operations")); }
+EXPORT int WorkerWriteFormFieldOperation(FdWorker *w, const wchar16 *type, const wchar16 *content) { return FD_REPORT(w, data_item(w, "Operation", type, content)); }
+EXPORT int WorkerEndFormFieldOperationCollection(FdWorker *w) { return FD_REPORT(w, end(w, "Operations")); }
+EXPORT int WorkerBeginFormFieldOtherDataItemCollection(FdWorker *w) { return FD_REPORT(w, begin(w, "OtherDataItems")); }
+EXPORT int WorkerWriteFormFieldOtherDataItem(FdWorker *w, const wchar16 *type, const wchar16 *content) { return FD_REPORT(w, data_item(w, "OtherDataItem", type, content)); }
+EXPORT int WorkerEndFormFieldOtherDataItemCollection(FdWorker *w) { return FD_REPORT(w, end(w, "OtherDataItems")); }
+EXPORT int WorkerEndFormField(FdWorker *w) { return FD_REPORT(w, end(w, "Field")); }
+EXPORT int WorkerBeginFormTemplateImageCollection(FdWorker *w) { return FD_REPORT(w, begin(w, "TemplateImages")); }
+EXPORT int WorkerEndFormTemplateImageCollection(FdWorker *w) { return FD_REPORT(w, end(w, "TemplateImages")); }
+EXPORT int WorkerBeginFormOperationCollection(FdWorker *w) { return FD_REPORT(w, begin(w, "Operations")); }
+EXPORT int WorkerWriteFormOperation(FdWorker *w, const wchar16 *type, const wchar16 *content) { return FD_REPORT(w, data_item(w, "Operation", type, content)); }
+EXPORT int WorkerEndFormOperationCollection(FdWorker *w) { return FD_REPORT(w, end(w, "Operations")); }
+EXPORT int WorkerBeginFormOtherDataItemCollection(FdWorker *w) { return FD_REPORT(w, begin(w, "OtherDataItems")); }
+EXPORT int WorkerWriteFormOtherDataItem(FdWorker *w, const wchar16 *type, const wchar16 *content) { return FD_REPORT(w, data_item(w, "OtherDataItem", type, content)); }
+EXPORT int WorkerEndFormOtherDataItemCollection(FdWorker *w) { return FD_REPORT(w, end(w, "OtherDataItems")); }
 
 EXPORT int WorkerBeginFormField(FdWorker *w, const wchar16 *name, int x, int y, int width, int height)
 {
     if (!w->writer)
-        return FD_ERR_NOT_LOCKED;
+        return FD_REPORT(w, FD_ERR_NOT_LOCKED);
     FILE *fp = w->writer->fp;
     indent(w);
     fputs("<Field name=\"", fp);
     put_escaped(fp, name, 1);
     fprintf(fp, "\" x=\"%d\" y=\"%d\" width=\"%d\" height=\"%d\">\n", x, y, width, height);
     w->depth++;
-    return written(w);
+    return FD_REPORT(w, written(w));
 }
 
 EXPORT int WorkerWriteFormTemplateImage(FdWorker *w, const wchar16 *type, const uint8_t *data, int length,
                                         int width, int height, float xres, float yres)
 {
     if (!w->writer)
-        return FD_ERR_NOT_LOCKED;
+        return FD_REPORT(w, FD_ERR_NOT_LOCKED);
     if (!data)
-        return FD_ERR_NULL_DATA;
+        return FD_REPORT(w, FD_ERR_NULL_DATA);
     if (length <= 0)
-        return FD_ERR_ZERO_LENGTH;
+        return FD_REPORT(w, FD_ERR_ZERO_LENGTH);
     char *text = base64_encode(data, (size_t)length);
     if (!text)
-        return FD_ERR_MEMORY;
+        return FD_REPORT(w, FD_ERR_MEMORY);
     FILE *fp = w->writer->fp;
     locale_t numbers = uselocale(c_numeric());
     indent(w);
@@ -273,7 +273,7 @@ EXPORT int WorkerWriteFormTemplateImage(FdWorker *w, const wchar16 *type, const 
             length, width, height, (double)xres, (double)yres, text);
     uselocale(numbers);
     free(text);
-    return written(w);
+    return FD_REPORT(w, written(w));
 }
 
 /* ---- New form definition files ---- */
@@ -283,7 +283,7 @@ EXPORT int WorkerCreateNewFormDefinitionFile(FdWorker *w, const wchar16 *formset
 {
     *newFilename = NULL;
     if (w16len(formsetFilename) == 0)
-        return FD_ERR_NO_FILENAME;
+        return FD_REPORT(w, FD_ERR_NO_FILENAME);
     char *set = w16_to_utf8(formsetFilename), *pre = w16_to_utf8(prefix), *suf = w16_to_utf8(suffix);
     char *folder = set ? strdup(dirname(set)) : NULL;
     char *name = NULL, *path = NULL;
@@ -315,7 +315,7 @@ EXPORT int WorkerCreateNewFormDefinitionFile(FdWorker *w, const wchar16 *formset
         result = w->newFilename ? FD_OK : FD_ERR_MEMORY;
     }
     free(set); free(pre); free(suf); free(folder); free(name); free(path);
-    return result;
+    return FD_REPORT(w, result);
 }
 
 /* ---- Callback registrations ---- */
@@ -631,10 +631,10 @@ int fd_parse(FdWorker *w, FdFile *file, int fileType)
 
 EXPORT int WorkerParseFormSetFile(FdWorker *w, FdFile *file)
 {
-    return fd_parse(w, file, FD_FORMSET_FILE);
+    return FD_REPORT(w, fd_parse(w, file, FD_FORMSET_FILE));
 }
 
 EXPORT int WorkerParseFormDefinitionFile(FdWorker *w, FdFile *file)
 {
-    return fd_parse(w, file, FD_FORM_FILE);
+    return FD_REPORT(w, fd_parse(w, file, FD_FORM_FILE));
 }

@@ -3,11 +3,24 @@
  * can't be had. This file holds the settings of each worker instance; the licence calls always
  * refuse. files.c reads and writes the form files, images.c the template images and crops.
  */
+#include <stdio.h>
 #include <stdlib.h>
 #include "worker.h"
 #include "formdirector.h"
 
 static int liveWorkers = 0;
+
+int fd_report(FdWorker *w, int error, const char *call)
+{
+    if (error != FD_OK && w && w->debug) {
+        char line[128];
+        snprintf(line, sizeof(line), "%s: error %d", call, error);
+        wchar16 *text = utf8_to_w16(line);
+        append_line(w->logFile, text);
+        free(text);
+    }
+    return error;
+}
 
 EXPORT int WorkerInitialize(FdWorker **pID, const wchar16 *additionalDebugLogLines)
 {
@@ -96,13 +109,13 @@ EXPORT int WorkerSetDebugLogFile(FdWorker *w, const wchar16 *val)
 /* No key exists: every unlock is refused. */
 EXPORT int WorkerUnlockRuntime(FdWorker *w, int pw0, int pw1, int pw2, int pw3)
 {
-    (void)w; (void)pw0; (void)pw1; (void)pw2; (void)pw3;
-    return FD_ERR_LICENSE;
+    (void)pw0; (void)pw1; (void)pw2; (void)pw3;
+    return FD_REPORT(w, FD_ERR_LICENSE);
 }
 
 EXPORT int WorkerUnlockWeb(FdWorker *w, const char *unlockKey)
 {
-    (void)w; (void)unlockKey;
-    return FD_ERR_LICENSE;
+    (void)unlockKey;
+    return FD_REPORT(w, FD_ERR_LICENSE);
 }
 

@@ -85,6 +85,10 @@ typedef struct FdWorker {
     FD_EVENT(FdDataEvent, formDefOtherDataItem);
 } FdWorker;
 
+/* Mentions an error in the log file when debugging, with the call that met it; returns the error. */
+int fd_report(FdWorker *w, int error, const char *call);
+#define FD_REPORT(w, error) fd_report(w, error, __func__)
+
 /* Parses an open file of the given kind, firing the worker's callbacks as it reads. */
 int fd_parse(FdWorker *w, FdFile *file, int fileType);
 

@@ -65,37 +65,37 @@ EXPORT int WorkerImportFromImage(FdWorker *w, uint8_t **data, int *length, int *
                                  float *xres, float *yres, BitmapInfo *bmi, void *palette)
 {
     PIX *pix;
-    (void)w; (void)palette;
+    (void)palette;
     int result = pix_from_bitmapinfo(bmi, &pix);
-    return result != FD_OK ? result : import(pix, bmi->xres, bmi->yres, data, length, width, height, xres, yres);
+    if (result == FD_OK)
+        result = import(pix, bmi->xres, bmi->yres, data, length, width, height, xres, yres);
+    return FD_REPORT(w, result);
 }
 
 EXPORT int WorkerImportFromHbitmap(FdWorker *w, uint8_t **data, int *length, int *width, int *height,
                                    float *xres, float *yres, void *hbitmap)
 {
     float rx, ry;
-    (void)w;
     if (!hbitmap)
-        return FD_ERR_NULL_IMAGE;
+        return FD_REPORT(w, FD_ERR_NULL_IMAGE);
     if (gdip_pixel_format(hbitmap) != GDIP_FORMAT_1BPP)
-        return FD_ERR_IMAGE_FORMAT;
+        return FD_REPORT(w, FD_ERR_IMAGE_FORMAT);
     PIX *pix = pix_from_gdip(hbitmap, &rx, &ry);
-    return pix ? import(pix, rx, ry, data, length, width, height, xres, yres) : FD_ERR_PARAMETER;
+    return FD_REPORT(w, pix ? import(pix, rx, ry, data, length, width, height, xres, yres) : FD_ERR_PARAMETER);
 }
 
 EXPORT int WorkerImportFromHdib(FdWorker *w, uint8_t **data, int *length, int *width, int *height,
                                 float *xres, float *yres, const DibHeader *hdib)
 {
-    (void)w;
     if (!hdib)
-        return FD_ERR_NULL_IMAGE;
+        return FD_REPORT(w, FD_ERR_NULL_IMAGE);
     if (hdib->biBitCount != 1)
-        return FD_ERR_IMAGE_FORMAT;
+        return FD_REPORT(w, FD_ERR_IMAGE_FORMAT);
     PIX *pix = pix_from_dib(hdib);
     if (!pix)
-        return FD_ERR_PARAMETER;
-    return import(pix, (float)dpi_from_ppm(hdib->biXPelsPerMeter), (float)dpi_from_ppm(hdib->biYPelsPerMeter),
-                  data, length, width, height, xres, yres);
+        return FD_REPORT(w, FD_ERR_PARAMETER);
+    return FD_REPORT(w, import(pix, (float)dpi_from_ppm(hdib->biXPelsPerMeter), (float)dpi_from_ppm(hdib->biYPelsPerMeter),
+                               data, length, width, height, xres, yres));
 }
 
 /* The image held in compressed data as an HBITMAP or an HDIB. */
@@ -113,14 +113,12 @@ static int export(const uint8_t *data, int length, void **out, int hdib)
 
 EXPORT int WorkerExportToHbitmap(FdWorker *w, const uint8_t *data, int length, void **hbitmap)
 {
-    (void)w;
-    return export(data, length, hbitmap, 0);
+    return FD_REPORT(w, export(data, length, hbitmap, 0));
 }
 
 EXPORT int WorkerExportToHdib(FdWorker *w, const uint8_t *data, int length, void **hdib)
 {
-    (void)w;
-    return export(data, length, hdib, 1);
+    return FD_REPORT(w, export(data, length, hdib, 1));
 }
 
 /* The part of the image inside the rectangle; frees the PIX. */
@@ -142,44 +140,42 @@ EXPORT int WorkerGetCropRectangleFromImage(FdWorker *w, BitmapInfo *bmi, void *p
                                            int x, int y, int width, int height)
 {
     PIX *pix, *part;
-    (void)w; (void)palette;
+    (void)palette;
     int result = pix_from_bitmapinfo(bmi, &pix);
     if (result == FD_OK)
         result = crop(pix, x, y, width, height, &part);
     if (result != FD_OK)
-        return result;
+        return FD_REPORT(w, result);
     *hbitmap = gdip_from_pix(part, bmi->xres, bmi->yres);
     pixDestroy(&part);
-    return *hbitmap ? FD_OK : FD_ERR_MEMORY;
+    return FD_REPORT(w, *hbitmap ? FD_OK : FD_ERR_MEMORY);
 }
 
 EXPORT int WorkerGetCropRectangleFromHbitmap(FdWorker *w, void *hbitmap, void **out, int x, int y, int width, int height)
 {
     PIX *part;
     float xres = 0, yres = 0;
-    (void)w;
     if (!hbitmap)
-        return FD_ERR_NULL_IMAGE;
+        return FD_REPORT(w, FD_ERR_NULL_IMAGE);
     int result = crop(pix_from_gdip(hbitmap, &xres, &yres), x, y, width, height, &part);
     if (result != FD_OK)
-        return result;
+        return FD_REPORT(w, result);
     *out = gdip_from_pix(part, xres, yres);
     pixDestroy(&part);
-    return *out ? FD_OK : FD_ERR_MEMORY;
+    return FD_REPORT(w, *out ? FD_OK : FD_ERR_MEMORY);
 }
 
 EXPORT int WorkerGetCropRectangleFromHdib(FdWorker *w, const void *hdib, void **out, int x, int y, int width, int height)
 {
     PIX *part;
-    (void)w;
     if (!hdib)
-        return FD_ERR_NULL_IMAGE;
+        return FD_REPORT(w, FD_ERR_NULL_IMAGE);
     int result = crop(pix_from_dib(hdib), x, y, width, height, &part);
     if (result != FD_OK)
-        return result;
+        return FD_REPORT(w, result);
     *out = dib_from_pix(part);
     pixDestroy(&part);
-    return *out ? FD_OK : FD_ERR_MEMORY;
+    return FD_REPORT(w, *out ? FD_OK : FD_ERR_MEMORY);
 }
 
 EXPORT int WorkerDeleteNativeMemory(FdWorker *w, void *memory)

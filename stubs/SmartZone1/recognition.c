@@ -304,22 +304,26 @@ static int analyze(int id, const void *hdib, int height, int width, int stride, 
 
 EXPORT int WorkerAnalyzeField(int id, const void *hdib)
 {
-    return analyze(id, hdib, 0, 0, 0, 0, NULL, analyze_field);
+    int result = analyze(id, hdib, 0, 0, 0, 0, NULL, analyze_field);
+    return sz_report(sz_instance(id), result, __func__, 1);
 }
 
 EXPORT int WorkerAnalyzeFieldBitmap1bpp(int id, int height, int width, int stride, int blackIsOne, const uint8_t *pixels)
 {
-    return analyze(id, NULL, height, width, stride, blackIsOne, pixels, analyze_field);
+    int result = analyze(id, NULL, height, width, stride, blackIsOne, pixels, analyze_field);
+    return sz_report(sz_instance(id), result, __func__, 1);
 }
 
 EXPORT int WorkerAnalyzeCharacter(int id, const void *hdib)
 {
-    return analyze(id, hdib, 0, 0, 0, 0, NULL, analyze_character);
+    int result = analyze(id, hdib, 0, 0, 0, 0, NULL, analyze_character);
+    return sz_report(sz_instance(id), result, __func__, 1);
 }
 
 EXPORT int WorkerAnalyzeCharacterBitmap1bpp(int id, int height, int width, int stride, int blackIsOne, const uint8_t *pixels)
 {
-    return analyze(id, NULL, height, width, stride, blackIsOne, pixels, analyze_character);
+    int result = analyze(id, NULL, height, width, stride, blackIsOne, pixels, analyze_character);
+    return sz_report(sz_instance(id), result, __func__, 1);
 }
 
 /* Keeps the glyph as a sample of the character: type 0 adds it, 1 replaces the character's samples. */
@@ -329,13 +333,13 @@ EXPORT int WorkerTrainCharacter(int id, const void *hdib, int code, int type)
     if (!sz)
         return SZ_ERR_PARAMETER;
     if (!hdib)
-        return SZ_ERR_BITMAP;
+        return SZ_REPORT(sz, SZ_ERR_BITMAP);
     if (code <= 0 || code > 0xFFFF || type < 0 || type > 1)
-        return SZ_ERR_RANGE;
+        return SZ_REPORT(sz, SZ_ERR_RANGE);
     PIX *pix = image_of(hdib, 0, 0, 0, 0, NULL), *glyph = pix ? normalized_glyph(pix) : NULL;
     pixDestroy(&pix);
     if (!glyph)
-        return SZ_ERR_READ_BITMAP;
+        return SZ_REPORT(sz, SZ_ERR_READ_BITMAP);
     for (int i = 0; type == 1 && i < sz->sampleCount; i++) {
         if (sz->samples[i].code == code) {
             pixDestroy(&sz->samples[i].glyph);
@@ -345,7 +349,7 @@ EXPORT int WorkerTrainCharacter(int id, const void *hdib, int code, int type)
     Sample *samples = realloc(sz->samples, (size_t)(sz->sampleCount + 1) * sizeof(Sample));
     if (!samples) {
         pixDestroy(&glyph);
-        return SZ_ERR_MEMORY;
+        return SZ_REPORT(sz, SZ_ERR_MEMORY);
     }
     sz->samples = samples;
     samples[sz->sampleCount].code = code;
@@ -387,7 +391,7 @@ EXPORT int WorkerSelectTextLine(int id, int index)
     if (!sz)
         return SZ_ERR_PARAMETER;
     if (index < 0 || index >= sz->lineCount)
-        return SZ_ERR_INDEX;
+        return SZ_REPORT(sz, SZ_ERR_INDEX);
     sz->selectedLine = index;
     sz->current = NULL;
     return SZ_OK;
@@ -400,18 +404,20 @@ static TextLine *selected_line(Sz *sz)
 
 EXPORT int WorkerGetTextLineArea(int id, int32_t *x, int32_t *y, int32_t *width, int32_t *height)
 {
-    TextLine *line = selected_line(sz_instance(id));
+    Sz *sz = sz_instance(id);
+    TextLine *line = selected_line(sz);
     if (!line)
-        return SZ_ERR_INDEX;
+        return SZ_REPORT(sz, SZ_ERR_INDEX);
     put_area(line->area, x, y, width, height);
     return SZ_OK;
 }
 
 EXPORT int WorkerGetTextLineNumberCharacters(int id, int32_t *count)
 {
-    TextLine *line = selected_line(sz_instance(id));
+    Sz *sz = sz_instance(id);
+    TextLine *line = selected_line(sz);
     if (!line)
-        return SZ_ERR_INDEX;
+        return SZ_REPORT(sz, SZ_ERR_INDEX);
     *count = line->count;
     return SZ_OK;
 }
@@ -421,7 +427,7 @@ EXPORT int WorkerSelectCharacter(int id, int index)
     Sz *sz = sz_instance(id);
     TextLine *line = selected_line(sz);
     if (!line || index < 0 || index >= line->count)
-        return SZ_ERR_INDEX;
+        return SZ_REPORT(sz, SZ_ERR_INDEX);
     sz->current = &line->characters[index];
     return SZ_OK;
 }
@@ -430,7 +436,7 @@ EXPORT int WorkerGetCharacterArea(int id, int32_t *x, int32_t *y, int32_t *width
 {
     Sz *sz = sz_instance(id);
     if (!sz || !sz->current)
-        return SZ_ERR_NOT_AVAILABLE;
+        return SZ_REPORT(sz, SZ_ERR_NOT_AVAILABLE);
     put_area(sz->current->area, x, y, width, height);
     return SZ_OK;
 }
@@ -440,7 +446,7 @@ EXPORT int WorkerGetCharacterNumberResults(int id, int32_t *count)
     Sz *sz = sz_instance(id);
     *count = 0;
     if (!sz || !sz->current)
-        return SZ_ERR_NOT_AVAILABLE;
+        return SZ_REPORT(sz, SZ_ERR_NOT_AVAILABLE);
     *count = sz->current->count;
     return SZ_OK;
 }
@@ -449,7 +455,7 @@ EXPORT int WorkerGetCharacterText(int id, int index, const wchar16 **text)
 {
     Sz *sz = sz_instance(id);
     if (!sz || !sz->current || index < 0 || index >= sz->current->count)
-        return SZ_ERR_INDEX;
+        return SZ_REPORT(sz, SZ_ERR_INDEX);
     *text = sz->current->alternatives[index].text;
     return SZ_OK;
 }
@@ -458,7 +464,7 @@ EXPORT int WorkerGetCharacterConfidence(int id, int index, int32_t *confidence)
 {
     Sz *sz = sz_instance(id);
     if (!sz || !sz->current || index < 0 || index >= sz->current->count)
-        return SZ_ERR_INDEX;
+        return SZ_REPORT(sz, SZ_ERR_INDEX);
     *confidence = sz->current->alternatives[index].confidence;
     return SZ_OK;
 }

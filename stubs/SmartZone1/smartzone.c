@@ -19,6 +19,18 @@ Sz *sz_instance(int id)
     return id > 0 && id <= MAX_INSTANCES ? instances[id - 1] : NULL;
 }
 
+int sz_report(Sz *sz, int result, const char *call, int all)
+{
+    if (sz && sz->debug && (result != SZ_OK || all)) {
+        char line[128];
+        snprintf(line, sizeof(line), result != SZ_OK ? "%s: error %d" : "%s: done", call, result);
+        wchar16 *text = utf8_to_w16(line);
+        append_line(sz->logFile, text);
+        free(text);
+    }
+    return result;
+}
+
 #define LOWER "abcdefghijklmnopqrstuvwxyz"
 #define UPPER "ABCDEFGHIJKLMNOPQRSTUVWXYZ"
 #define DIGITS "0123456789"
@@ -136,7 +148,7 @@ EXPORT int WorkerCanDestroy(void)
         if (!sz)                                                   \
             return SZ_ERR_PARAMETER;                               \
         if ((long)value < (low) || (long)value > (high))           \
-            return SZ_ERR_RANGE;                                   \
+            return SZ_REPORT(sz, SZ_ERR_RANGE);                    \
         sz->field = (int)value;                                    \
         return SZ_OK;                                              \
     }
@@ -174,7 +186,7 @@ EXPORT int WorkerSetDebugLogFile(int id, const wchar16 *value)
     Sz *sz = sz_instance(id);
     if (!sz)
         return SZ_ERR_PARAMETER;
-    return w16_replace(&sz->logFile, value) ? SZ_OK : SZ_ERR_MEMORY;
+    return SZ_REPORT(sz, w16_replace(&sz->logFile, value) ? SZ_OK : SZ_ERR_MEMORY);
 }
 
 EXPORT int WorkerGetArea(int id, int32_t *x, int32_t *y, int32_t *width, int32_t *height)
@@ -195,7 +207,7 @@ EXPORT int WorkerSetArea(int id, int32_t x, int32_t y, int32_t width, int32_t he
     if (!sz)
         return SZ_ERR_PARAMETER;
     if (x < 0 || y < 0 || width < 0 || height < 0)
-        return SZ_ERR_AREA;
+        return SZ_REPORT(sz, SZ_ERR_AREA);
     sz->area[0] = x;
     sz->area[1] = y;
     sz->area[2] = width;
@@ -231,11 +243,11 @@ EXPORT int WorkerSetCharacterSetLong(int id, int32_t code)
     if (!sz)
         return SZ_ERR_PARAMETER;
     if (!set)
-        return SZ_ERR_RANGE;
+        return SZ_REPORT(sz, SZ_ERR_RANGE);
     wchar16 *characters = utf8_to_w16(set);
     int result = characters ? set_characters(sz, code, characters) : SZ_ERR_MEMORY;
     free(characters);
-    return result;
+    return SZ_REPORT(sz, result);
 }
 
 EXPORT int WorkerSetCharacterSetString(int id, const wchar16 *characters)
@@ -243,7 +255,7 @@ EXPORT int WorkerSetCharacterSetString(int id, const wchar16 *characters)
     Sz *sz = sz_instance(id);
     if (!sz)
         return SZ_ERR_PARAMETER;
-    return set_characters(sz, 0, characters);
+    return SZ_REPORT(sz, set_characters(sz, 0, characters));
 }
 
 EXPORT int WorkerCharacterSetIsKnown(int id, int32_t *known)
@@ -301,7 +313,7 @@ EXPORT int WorkerWriteToStream(int id, wchar16 **stream)
     wchar16 *text = out.failed || !characters ? NULL : utf8_to_w16(out.text);
     free(out.text);
     if (!text)
-        return SZ_ERR_MEMORY;
+        return SZ_REPORT(sz, SZ_ERR_MEMORY);
     free(sz->stream);
     sz->stream = text;
     *stream = text;
@@ -314,7 +326,7 @@ EXPORT int WorkerReadFromStream(int id, const wchar16 *stream)
     if (!sz)
         return SZ_ERR_PARAMETER;
     if (!stream)
-        return SZ_ERR_PARAMETER;
+        return SZ_REPORT(sz, SZ_ERR_PARAMETER);
     char *text = w16_to_utf8(stream), *tag = text ? text_get(text, SETTINGS_TAG) : NULL;
     char *characters = text ? text_get(text, "CharacterSet") : NULL;
     double area[4], classifier, confidence, reject, type, segmentation[8];
@@ -346,5 +358,5 @@ EXPORT int WorkerReadFromStream(int id, const wchar16 *stream)
     free(characters);
     free(tag);
     free(text);
-    return result;
+    return SZ_REPORT(sz, result);
 }

@@ -69,6 +69,11 @@ typedef struct {
     wchar16 *stream;
 } Sz;
 
+/* Mentions the call in the instance's log file when debugging, where it failed or where all is set;
+ * returns the result. */
+int sz_report(Sz *sz, int result, const char *call, int all);
+#define SZ_REPORT(sz, result) sz_report(sz, result, __func__, 0)
+
 /* The instance of an id, or NULL. */
 Sz *sz_instance(int id);
 
