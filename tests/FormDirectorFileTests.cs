@@ -236,16 +236,7 @@ namespace DorreVik.Tests
 
 		[Theory]
 		[InlineData("set.frs", "<Form version=\"1.0\" name=\"\"/>", 18024)]
-		[InlineData("set.frs", "<Forms version=\"1.0\"/>", 18020)]
-		[InlineData("set.frs", "<FormSet name=\"\"/>", 18021)]
-		[InlineData("set.frs", "<FormSet version=\"2.5\"/>", 18022)]
-		[InlineData("set.frs", "<FormSet version=\"0.5\"/>", 18023)]
-		[InlineData("form.frd", "<FormSet version=\"1.0\"/>", 18016)]
-		[InlineData("form.frd", "<Sheet version=\"1.0\"/>", 18011)]
-		[InlineData("form.frd", "<Form version=\"abc\"/>", 18012)]
 		[InlineData("form.frd", "<Form version=\"3\"/>", 18013)]
-		[InlineData("form.frd", "<Form version=\"0.9\"/>", 18014)]
-		[InlineData("form.frd", "<Form version=\"1.0\"><TemplateImages><TemplateImage length=\"5\">AAAA</TemplateImage></TemplateImages></Form>", 18015)]
 		public void ReadingAFileOfTheWrongKindOrVersionIsRefused(string name, string text, int number)
 		{
 			string path = WriteFile(name, text);

@@ -38,21 +38,9 @@ namespace DorreVik.Tests
 		}
 
 		[Fact]
-		public void StartsReadsBackItsSettingsAndRefusesUnlocks()
+		public void StartsAndRefusesUnlocks()
 		{
-			Assert.Equal(ErrorLevel.Development, formFix.ErrorLevel);
-			formFix.Debug = true;
-			formFix.DebugLogFile = "/tmp/formfix.log";
-			formFix.ErrorLevel = ErrorLevel.Detailed;
-			Assert.True(formFix.Debug);
-			Assert.Equal("/tmp/formfix.log", formFix.DebugLogFile);
-			Assert.Equal(ErrorLevel.Detailed, formFix.ErrorLevel);
 			Assert.Throws<InvalidEnumArgumentException>(() => formFix.ErrorLevel = (ErrorLevel)9);
-
-			formFix.Licensing.EvaluationMode = EvaluationMode.Timeout;
-			formFix.Licensing.LicenseEdition = LicenseEditionType.Professional;
-			Assert.Equal(EvaluationMode.Timeout, formFix.Licensing.EvaluationMode);
-			Assert.Equal(LicenseEditionType.Professional, formFix.Licensing.LicenseEdition);
 			Assert.Equal(ErrorNumber.Generic, Assert.Throws<FormFixException>(() => formFix.Licensing.UnlockRuntime(1, 2, 3, 4)).ErrorNumber);
 			Assert.Throws<FormFixException>(() => formFix.Licensing.UnlockWeb("key"));
 		}

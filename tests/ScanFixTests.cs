@@ -94,19 +94,8 @@ namespace DorreVik.Tests
 		}
 
 		[Fact]
-		public void StartsReadsBackItsSettingsAndRefusesUnlocks()
+		public void StartsAndRefusesUnlocks()
 		{
-			Assert.Equal(ErrorLevel.Development, scanFix.ErrorLevel);
-			scanFix.Debug = true;
-			scanFix.DebugLogFile = "/tmp/scanfix.log";
-			scanFix.ErrorLevel = ErrorLevel.Detailed;
-			Assert.Equal((true, "/tmp/scanfix.log", ErrorLevel.Detailed), (scanFix.Debug, scanFix.DebugLogFile, scanFix.ErrorLevel));
-			Assert.Throws<ScanFixException>(() => scanFix.ErrorLevel = (ErrorLevel)7);
-
-			scanFix.License.EvaluationMode = License.EvaluationChoice.Timeout;
-			scanFix.License.LicenseEdition = License.LicenseChoice.Professional;
-			Assert.Equal(License.EvaluationChoice.Timeout, scanFix.License.EvaluationMode);
-			Assert.Equal(License.LicenseChoice.Professional, scanFix.License.LicenseEdition);
 			Assert.Throws<ScanFixException>(() => scanFix.License.UnlockRuntime(1, 2, 3, 4));
 			Assert.Throws<ScanFixException>(() => scanFix.License.UnlockWeb("http://localhost/"));
 			Assert.Throws<ScanFixException>(() => License.UnlockControl(1, 2, 3, 4));

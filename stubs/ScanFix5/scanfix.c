@@ -75,13 +75,7 @@ EXPORT int WorkerDestroy(int id)
 
 /* ---- Settings and licensing ---- */
 
-#define SETTING(getter, setter, field)                                     \
-    EXPORT int getter(int id, int32_t *value)                              \
-    {                                                                      \
-        Sf *sf = sf_instance(id, NULL);                                    \
-        *value = sf ? sf->field : 0;                                       \
-        return sf ? SF_OK : SF_FAILED;                                     \
-    }                                                                      \
+#define SETTER(setter, field)                                              \
     EXPORT int setter(int id, int32_t value)                               \
     {                                                                      \
         Sf *sf = sf_instance(id, NULL);                                    \
@@ -89,8 +83,16 @@ EXPORT int WorkerDestroy(int id)
             sf->field = value;                                             \
         return sf ? SF_OK : SF_FAILED;                                     \
     }
+#define SETTING(getter, setter, field)                                     \
+    EXPORT int getter(int id, int32_t *value)                              \
+    {                                                                      \
+        Sf *sf = sf_instance(id, NULL);                                    \
+        *value = sf ? sf->field : 0;                                       \
+        return sf ? SF_OK : SF_FAILED;                                     \
+    }                                                                      \
+    SETTER(setter, field)
 
-SETTING(WorkerGetRunTime, WorkerSetRunTime, runTime)
+SETTER(WorkerSetRunTime, runTime)
 SETTING(WorkerGetDebug, WorkerSetDebug, debug)
 SETTING(WorkerGetEvalMode, WorkerSetEvalMode, evalMode)
 SETTING(WorkerGetLicenseEdition, WorkerSetLicenseEdition, edition)

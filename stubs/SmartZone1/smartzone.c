@@ -124,24 +124,8 @@ EXPORT int WorkerDestroy(int id)
     return SZ_OK;
 }
 
-EXPORT int WorkerCanDestroy(void)
-{
-    for (int i = 0; i < MAX_INSTANCES; i++)
-        if (instances[i])
-            return 0;
-    return 1;
-}
-
 /* Getters and setters of an instance's int settings; a setter checks the value's range. */
-#define SETTING(getter, setter, type, field, low, high)            \
-    EXPORT int getter(int id, type *value)                         \
-    {                                                              \
-        Sz *sz = sz_instance(id);                                  \
-        if (!sz)                                                   \
-            return SZ_ERR_PARAMETER;                               \
-        *value = (type)sz->field;                                  \
-        return SZ_OK;                                              \
-    }                                                              \
+#define SETTER(setter, type, field, low, high)                     \
     EXPORT int setter(int id, type value)                          \
     {                                                              \
         Sz *sz = sz_instance(id);                                  \
@@ -152,10 +136,20 @@ EXPORT int WorkerCanDestroy(void)
         sz->field = (int)value;                                    \
         return SZ_OK;                                              \
     }
+#define SETTING(getter, setter, type, field, low, high)            \
+    EXPORT int getter(int id, type *value)                         \
+    {                                                              \
+        Sz *sz = sz_instance(id);                                  \
+        if (!sz)                                                   \
+            return SZ_ERR_PARAMETER;                               \
+        *value = (type)sz->field;                                  \
+        return SZ_OK;                                              \
+    }                                                              \
+    SETTER(setter, type, field, low, high)
 
 #define ANY 0x7FFFFFFFL
 
-SETTING(WorkerGetRunTime, WorkerSetRunTime, int32_t, runTime, -ANY, ANY)
+SETTER(WorkerSetRunTime, int32_t, runTime, -ANY, ANY)
 SETTING(WorkerGetDebug, WorkerSetDebug, int32_t, debug, -ANY, ANY)
 SETTING(WorkerGetErrorLevel, WorkerSetErrorLevel, int32_t, errorLevel, 0, 2)
 SETTING(WorkerGetEvalMode, WorkerSetEvalMode, int32_t, evalMode, 0, 1)

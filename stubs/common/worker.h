@@ -1,7 +1,8 @@
 /*
  * Shared by the stand-in workers in stubs/: these replace the native workers of the four
- * components, which can't be had. Strings, BSTRs and image handles cross the boundary as
- * ../shared/DESIGN.md describes them for Mono on Linux.
+ * components, which can't be had. Under Mono on Linux, strings cross the boundary as UTF-16
+ * (LPWStr, and BSTRs as bstr_from_w16 makes them), an HBITMAP is a libgdiplus bitmap and an HDIB
+ * a packed DIB in malloc memory (see image.h).
  */
 #ifndef STUBS_WORKER_H
 #define STUBS_WORKER_H

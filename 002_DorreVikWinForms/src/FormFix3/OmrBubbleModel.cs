@@ -39,7 +39,6 @@ namespace DorreVik.WinForms.FormFix3
         public OmrBubbleModel this[int index]
         {
             get { return((OmrBubbleModel)List[index]); }
-            set { List[index] = value; }
         }
 
         public int Add(OmrBubbleModel value)
@@ -47,32 +46,9 @@ namespace DorreVik.WinForms.FormFix3
             return(List.Add(value));
         }
 
-        public int IndexOf(OmrBubbleModel value)
-        {
-            return(List.IndexOf(value));
-        }
-
         public void Insert(int index, OmrBubbleModel value)
         {
             List.Insert(index, value);
-        }
-
-        public void Remove(OmrBubbleModel value)
-        {
-            List.Remove(value);
-        }
-
-        public bool Contains(OmrBubbleModel value)
-        {
-            return(List.Contains(value));
-        }
-
-        public void CopyTo(OmrBubbleModel[] array, int index)
-        {
-            for (int i = 0; (i < this.Count) && (index + i < array.Length); i++)
-            {
-                array[i + index] = this[i];
-            }
         }
     }
 }

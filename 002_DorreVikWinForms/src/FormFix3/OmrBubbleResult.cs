@@ -47,40 +47,11 @@ namespace DorreVik.WinForms.FormFix3
         public OmrBubbleResult this[int index]
         {
             get { return((OmrBubbleResult)List[index]); }
-            set { List[index] = value; }
         }
 
         public int Add(OmrBubbleResult value)
         {
             return(List.Add(value));
-        }
-
-        public int IndexOf(OmrBubbleResult value)
-        {
-            return(List.IndexOf(value));
-        }
-
-        public void Insert(int index, OmrBubbleResult value)
-        {
-            List.Insert(index, value);
-        }
-
-        public void Remove(OmrBubbleResult value)
-        {
-            List.Remove(value);
-        }
-
-        public bool Contains(OmrBubbleResult value)
-        {
-            return(List.Contains(value));
-        }
-
-        public void CopyTo(OmrBubbleResult[] array, int index)
-        {
-            for (int i = 0; (i < this.Count) && (index + i < array.Length); i++)
-            {
-                array[i + index] = this[i];
-            }
         }
     }
 }

@@ -47,11 +47,6 @@ namespace DorreVik.WinForms.ScanFix5
 			rgb.rgbBlue = color.B;
 			return rgb;
 		}
-
-		internal Color ToColor()
-		{
-			return Color.FromArgb(rgbRed, rgbGreen, rgbBlue);
-		}
 	}
 
 	/// <summary>
@@ -168,11 +163,9 @@ namespace DorreVik.WinForms.ScanFix5
 	public class Resolution
 	{
 		private const float MetersPerInch = 0.0254f;
-		private ScanFix scanFix;
 
 		internal Resolution(ref ScanFix scanFix)
 		{
-			this.scanFix = scanFix;
 		}
 
 		/// <summary>
