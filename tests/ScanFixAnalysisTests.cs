@@ -72,6 +72,19 @@ namespace DorreVik.Tests
 
 			Load(g =>
 			{
+				g.RotateTransform(9.5f);
+				Text(g);
+			});
+			before = Black();
+			DeskewOptions narrow = new DeskewOptions();
+			narrow.MaximumAcceptableAngle = 5;
+			scanFix.Deskew(narrow);
+			Assert.Equal(before, Black());
+			Assert.InRange(Math.Abs(scanFix.Deskew().RotationAngle), 9, 10);
+			Assert.InRange(scanFix.Deskew().RotationAngle, -0.3, 0.3);
+
+			Load(g =>
+			{
 				g.RotateTransform(-4);
 				Text(g);
 			});
@@ -324,10 +337,12 @@ namespace DorreVik.Tests
 			Assert.Equal((300, 200, 75f), (scanFix.ImageWidth, scanFix.ImageHeight, (float)Math.Round(scanFix.HorizontalResolution)));
 
 			batch.Options.Clear();
+			batch.Options.Add(new RescaleOptions { HorizontalResolution = 75, VerticalResolution = 75 });
 			batch.Options.Add(new DilateOptions());
 			using (Bitmap color = Drawing.Page(10, 10, 150, g => { }))
 				scanFix.FromBitmap(color);
 			Assert.Throws<ScanFixUnsupportedImageException>(() => scanFix.ExecuteEnhancements(batch));
+			Assert.Equal((10, 150f), (scanFix.ImageWidth, (float)Math.Round(scanFix.HorizontalResolution)));
 		}
 
 		[Fact]

@@ -161,8 +161,22 @@ namespace DorreVik.Tests
 		}
 
 		[Fact]
-		public void RotateGrowsTheCanvasAndShearPadsWithThePadColor()
+		public void RotateTurnsRightAnglesExactlyAndGrowsTheCanvasElseAndShearPadsWithThePadColor()
 		{
+			using (Bitmap small = Drawing.Bitonal(Drawing.Page(30, 20, 150, g => g.FillRectangle(Brushes.Black, 2, 1, 5, 9))))
+			{
+				bool[,] before = Images.Black(small);
+				scanFix.FromBitmap(small);
+				scanFix.Rotate(90);
+				using (Bitmap turned = Current())
+				{
+					Assert.Equal(new Size(20, 30), turned.Size);
+					bool[,] after = Images.Black(turned);
+					for (int y = 0; y < 20; y++)
+						for (int x = 0; x < 30; x++)
+							Assert.Equal(before[y, x], after[x, 19 - y]);
+				}
+			}
 			using (Bitmap page = Drawing.Page(100, 60, 150, g => g.FillRectangle(Brushes.Black, 40, 20, 20, 20)))
 			{
 				scanFix.FromBitmap(page);

@@ -209,12 +209,13 @@ EXPORT int WorkerExecuteEnhancements(int id, void **hdib, ErrorInfo *error)
         if (result == SF_OK)
             sf->resultCount++;
     }
-    if (image.changed) {
+    /* A failed step leaves the image as it was, as a failed single operation does. */
+    if (result == SF_OK && image.changed) {
         void *dib = dib_from_pix(image.pix);
         if (dib) {
             free(*hdib);
             *hdib = dib;
-        } else if (result == SF_OK) {
+        } else {
             result = sf_fail(error, SF_ERR_MEMORY, "Out of memory.");
         }
     }

@@ -71,9 +71,12 @@ static BOX *area_of(PIX *pix, int x, int y, int width, int height)
     return clipped;
 }
 
-/* Turns the image about its center, the new area painted; the size kept or grown to hold it. */
+/* Turns the image about its center, the new area painted; the size kept or grown to hold it.
+ * A turn by right angles moves every pixel exactly. */
 static PIX *turn(PIX *pix, double degrees, Rgb pad, int keepSize, int quality)
 {
+    if (!keepSize && fmod(degrees, 90) == 0)
+        return pixRotateOrth(pix, ((int)(degrees / 90) % 4 + 4) % 4);
     PIX *source = plain(pix);
     int w = pixGetWidth(source), h = pixGetHeight(source), depth = pixGetDepth(source);
     float angle = (float)(degrees * DEG_TO_RAD);
@@ -93,14 +96,15 @@ static PIX *turn(PIX *pix, double degrees, Rgb pad, int keepSize, int quality)
     return out;
 }
 
-/* The skew of the image in degrees and the confidence, 0 to 100, in it. */
+/* The skew of the image in degrees and the confidence, 0 to 100, in it. The sweep reaches past
+ * the range, since a skew at the edge of a sweep is found with no confidence. */
 static void measure_skew(PIX *pix, double range, double *angle, int *confidence)
 {
     PIX *b = binary(pix);
     l_float32 a = 0, conf = 0;
     int size = L_MIN(pixGetWidth(b), pixGetHeight(b));
     int sweep = size >= 1500 ? 4 : size >= 600 ? 2 : 1, search = sweep > 1 ? sweep / 2 : 1;
-    range = range < 1 ? 1 : range > 45 ? 45 : range;
+    range = (range < 1 ? 1 : range > 45 ? 45 : range) + 2;
     if (pixFindSkewSweepAndSearch(b, &a, &conf, sweep, search, (l_float32)range, 1.0f, 0.01f) != 0)
         a = conf = 0;
     pixDestroy(&b);
