@@ -3,7 +3,6 @@
  * can't be had. This file holds the settings of each worker instance; the licence calls always
  * refuse. files.c reads and writes the form files, images.c the template images and crops.
  */
-#include <stdio.h>
 #include <stdlib.h>
 #include "worker.h"
 #include "formdirector.h"
@@ -12,13 +11,8 @@ static int liveWorkers = 0;
 
 int fd_report(FdWorker *w, int error, const char *call)
 {
-    if (error != FD_OK && w && w->debug) {
-        char line[128];
-        snprintf(line, sizeof(line), "%s: error %d", call, error);
-        wchar16 *text = utf8_to_w16(line);
-        append_line(w->logFile, text);
-        free(text);
-    }
+    if (error != FD_OK && w && w->debug)
+        append_result(w->logFile, call, error);
     return error;
 }
 

@@ -210,17 +210,7 @@ EXPORT int WorkerExecuteEnhancements(int id, void **hdib, ErrorInfo *error)
             sf->resultCount++;
     }
     /* A failed step leaves the image as it was, as a failed single operation does. */
-    if (result == SF_OK && image.changed) {
-        void *dib = dib_from_pix(image.pix);
-        if (dib) {
-            free(*hdib);
-            *hdib = dib;
-        } else {
-            result = sf_fail(error, SF_ERR_MEMORY, "Out of memory.");
-        }
-    }
-    pixDestroy(&image.pix);
-    return result;
+    return sf_store(&image, hdib, result, error);
 }
 
 /* ---- The text form ---- */

@@ -318,6 +318,21 @@ EXPORT int WorkerSetImageYResolution(int id, DibHeader **hdib, float ppm, ErrorI
 
 /* ---- Operations on the image ---- */
 
+int sf_store(Image *image, void **hdib, int result, ErrorInfo *error)
+{
+    if (result == SF_OK && image->changed) {
+        void *dib = dib_from_pix(image->pix);
+        if (dib) {
+            free(*hdib);
+            *hdib = dib;
+        } else {
+            result = sf_fail(error, SF_ERR_MEMORY, "Out of memory.");
+        }
+    }
+    pixDestroy(&image->pix);
+    return result;
+}
+
 int sf_run(int id, void **hdib, int op, const void *options, void *results, ErrorInfo *error)
 {
     uint8_t scratch[MAX_RECORD];
@@ -331,18 +346,7 @@ int sf_run(int id, void **hdib, int op, const void *options, void *results, Erro
     if (!results)
         results = scratch;
     memset(results, 0, operations[op].resultsSize);
-    int result = operations[op].run(&image, options, results, error);
-    if (result == SF_OK && image.changed) {
-        void *dib = dib_from_pix(image.pix);
-        if (dib) {
-            free(*hdib);
-            *hdib = dib;
-        } else {
-            result = sf_fail(error, SF_ERR_MEMORY, "Out of memory.");
-        }
-    }
-    pixDestroy(&image.pix);
-    return result;
+    return sf_store(&image, hdib, operations[op].run(&image, options, results, error), error);
 }
 
 #define DIRECT(function, op, optionsType, resultsType)                                                  \

@@ -111,6 +111,9 @@ typedef struct {
 Sf *sf_instance(int id, ErrorInfo *error);
 /* Runs an operation on the HDIB, which is replaced where the image changes. */
 int sf_run(int id, void **hdib, int op, const void *options, void *results, ErrorInfo *error);
+/* Puts the image in place of the HDIB where the operations succeeded and changed it; frees the
+ * image and returns the result, or the error of making the HDIB. */
+int sf_store(Image *image, void **hdib, int result, ErrorInfo *error);
 /* Empties the batch and its results. */
 void sf_batch_clear(Sf *sf);
 

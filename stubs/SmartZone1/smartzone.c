@@ -21,13 +21,8 @@ Sz *sz_instance(int id)
 
 int sz_report(Sz *sz, int result, const char *call, int all)
 {
-    if (sz && sz->debug && (result != SZ_OK || all)) {
-        char line[128];
-        snprintf(line, sizeof(line), result != SZ_OK ? "%s: error %d" : "%s: done", call, result);
-        wchar16 *text = utf8_to_w16(line);
-        append_line(sz->logFile, text);
-        free(text);
-    }
+    if (sz && sz->debug && (result != SZ_OK || all))
+        append_result(sz->logFile, call, result);
     return result;
 }
 

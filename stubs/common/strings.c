@@ -123,3 +123,12 @@ void append_line(const wchar16 *file, const wchar16 *text)
     free(path);
     free(line);
 }
+
+void append_result(const wchar16 *file, const char *call, int result)
+{
+    char line[128];
+    snprintf(line, sizeof(line), result ? "%s: error %d" : "%s: done", call, result);
+    wchar16 *text = utf8_to_w16(line);
+    append_line(file, text);
+    free(text);
+}

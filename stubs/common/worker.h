@@ -24,6 +24,8 @@ char *w16_to_utf8(const wchar16 *s);
 wchar16 *utf8_to_w16(const char *s);
 /* Appends a line to the named file; nothing where no file is named. */
 void append_line(const wchar16 *file, const wchar16 *text);
+/* Appends "call: done", or "call: error N" for a result N that is not 0, through append_line. */
+void append_result(const wchar16 *file, const char *call, int result);
 /* A BSTR that Mono frees: the 4-byte byte length before the text, the pointer to the text. */
 wchar16 *bstr_from_w16(const wchar16 *s);
 
