@@ -27,8 +27,8 @@ namespace DorreVik.WinForms.FormDirector1
         private const string formDirectorGuid = "{9B80327D-2A7F-45de-A0D9-80A9A331E150}";
         
         /// <summary>
-        /// Replaced on every call to LoadWorkerDllFromResource, even when the dll is already
-        /// loaded. UnloadWorkerDll uses whichever instance was stored last.
+        /// Replaced only when LoadWorkerDllFromResource loads the dll, so UnloadWorkerDll
+        /// terminates the instance that loaded it.
         /// </summary>
         private static WorkerLoader workerLoader;
         #endregion
@@ -525,12 +525,12 @@ namespace DorreVik.WinForms.FormDirector1
             // Unload takes the same lock, so loading and unloading never overlap.
             lock (typeof(WorkerImports))
             {
-                workerLoader = new WorkerLoader();
-
                 try
                 {
                     if (!workerDllLoaded)
                     {
+                        workerLoader = new WorkerLoader();
+
 						// load and initialize our dll
                         workerLoader.WorkerLoaderInitialize(GetWorkerDllName(),
                            formDirectorGuid, GetWorkerDllResourceName());

@@ -1304,7 +1304,6 @@ internal static extern int WorkerOMRProcessor_GetSegmentBubbleResultArea(
 		// at the same time. Every static field below is read and written only under it.
 		lock(typeof(WorkerImports))
 		{				
-			workerLoader = new WorkerLoader();
 			try
 			{
 
@@ -1312,6 +1311,8 @@ internal static extern int WorkerOMRProcessor_GetSegmentBubbleResultArea(
 				// engine module is loaded at most once until UnloadWorkerDll clears the flag.
 				if (!workerDllLoaded)
 				{
+					// Only the loader that loads the module is kept, so UnloadWorkerDll frees it.
+					workerLoader = new WorkerLoader();
 					// The module name, the component GUID and the resource name are all handed to
 					// the loader. It uses them to extract the embedded engine and bring it into
 					// the process.

@@ -10,10 +10,6 @@ using System.Runtime.InteropServices;
 ///		assembly that compiles this file; it is written beside that assembly, where the
 ///		component's DllImport look-ups find it, and held loaded until terminated.
 /// </summary>
-/// <remarks>
-///		The callers make a new instance on every load and terminate the newest one, so the
-///		loaded library is process-wide state of the class rather than of an instance.
-/// </remarks>
 internal class WorkerLoader
 {
 	private const int RTLD_NOW = 2;
@@ -21,12 +17,12 @@ internal class WorkerLoader
 	/// <summary>
 	///     The library handle from dlopen, or zero while no worker is loaded.
 	/// </summary>
-	private static IntPtr libraryHandle = IntPtr.Zero;
+	private IntPtr libraryHandle = IntPtr.Zero;
 
 	/// <summary>
 	///     Where the worker was, or is to be, extracted.
 	/// </summary>
-	private static string extractionPath = "";
+	private string extractionPath = "";
 
 	[DllImport("libdl.so.2")]
 	private static extern IntPtr dlopen(string fileName, int flags);

@@ -261,11 +261,12 @@ internal class WorkerImports
 		// false and initialise twice.
 		lock (typeof(WorkerImports))
 		{
-			workerLoader = new WorkerLoader();
 			try
 			{
 				if (workerDllLoaded == false)
 				{
+					// Only the loader that loads the library is kept, so UnloadWorkerDll frees it.
+					workerLoader = new WorkerLoader();
 					workerLoader.WorkerLoaderInitialize(GetWorkerDllName(),
 						OCRGUID, GetWorkerDllResourceName());
 					// The flag is set only after initialisation returns. A failed load leaves it
