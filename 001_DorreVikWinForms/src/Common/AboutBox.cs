@@ -310,7 +310,7 @@ namespace DorreVik.WinForms.Common
                 // The third click shows the worker information only when it is a left click and
                 // the text is not empty. The sequence resets either way.
                 if (((e.Button & MouseButtons.Left) == MouseButtons.Left) &&
-                        (this.workerInfo.Length > 0))
+                        !String.IsNullOrEmpty(this.workerInfo))
                 {
                     Assembly assembly = Assembly.GetExecutingAssembly();
                     AssemblyName asmName = assembly.GetName();

@@ -326,13 +326,16 @@ namespace DorreVik.WinForms.FormDirector1
                     " Location property of this object to specify a clipping region."));
             }
 
-			BitmapInfo bitmapInfo = FormDirector.GetBitmapInfo(fullImage);
+			System.Drawing.Imaging.BitmapData bits;
+			BitmapInfo bitmapInfo = FormDirector.GetBitmapInfo(fullImage, out bits);
 			RGBQUAD[] paletteInfo = FormDirector.TranslateToGDIColorTable(fullImage.Palette);
 			IntPtr hBitmap = IntPtr.Zero;
             {
                 // The palette goes to native code as a reference to its first element.
                 status = WorkerImports.WorkerGetCropRectangleFromImage(workspace.Worker, ref bitmapInfo,
                     ref paletteInfo[0], ref hBitmap, this.Location.X, this.Location.Y, this.Location.Width, this.Location.Height);
+                // The worker has read the pixels, so the bits are unlocked before the status is checked.
+                fullImage.UnlockBits(bits);
                 if (status != 0)
                 {
                     ErrorHandler.HandleFormIoError(status);

@@ -94,9 +94,15 @@ namespace DorreVik.WinForms.FormDirector1
 		protected override void Dispose(bool disposing)
 		{
 			// The file is closed before the worker reference is released, because closing needs a
-			// live worker.
-			Unlock();
-			FormDirector.DisposeUnmanagedContent(ref worker);
+			// live worker. The reference is released even when the close reports an error.
+			try
+			{
+				Unlock();
+			}
+			finally
+			{
+				FormDirector.DisposeUnmanagedContent(ref worker);
+			}
 		}
 		
 		/// <summary>

@@ -427,15 +427,18 @@ namespace DorreVik.WinForms.FormDirector1
 		/// <param name="bitmap">
 		/// System.Drawing.Bitmap to be accessed
 		/// </param>
+		/// <param name="bmpData">
+		/// The locked bits, which the caller unlocks once the worker has read them
+		/// </param>
 		/// <exception cref="UnsupportedImageFormatException">
 		/// If the bitmap is not a 1 bit per pixel image.
 		/// </exception>
-		internal static BitmapInfo GetBitmapInfo(System.Drawing.Bitmap bitmap)
+		internal static BitmapInfo GetBitmapInfo(System.Drawing.Bitmap bitmap, out System.Drawing.Imaging.BitmapData bmpData)
 		{
 			int bpp=0;
 			int zeroColor=0;
 
-			System.Drawing.Imaging.BitmapData bmpData=null;
+			bmpData=null;
 
 			if(bitmap.PixelFormat==System.Drawing.Imaging.PixelFormat.Format1bppIndexed)
 			{
@@ -470,18 +473,20 @@ namespace DorreVik.WinForms.FormDirector1
 				retBmpData.width=bmpData.Width;
 				retBmpData.height=bmpData.Height;
 				retBmpData.zeroColor=zeroColor;
-				// Scan0 is only valid while the bits are locked, and finally unlocks them before
-				// the caller receives the pointer.
+				// Scan0 is only valid while the bits are locked, so they stay locked for the caller.
 				retBmpData.buf=bmpData.Scan0;
 				retBmpData.nColors=bitmap.Palette.Entries.GetLength(0);
 
 				return retBmpData;
 			}
-			finally
+			catch
 			{
-				// If LockBits threw, bmpData is null here and UnlockBits throws in place of the
-				// original exception.
-				bitmap.UnlockBits(bmpData);
+				// The bits are unlocked here only when they were locked and no info is returned.
+				if(bmpData!=null)
+				{
+					bitmap.UnlockBits(bmpData);
+				}
+				throw;
 			}
 		}
 		#endregion

@@ -93,10 +93,15 @@ namespace DorreVik.WinForms.FormDirector1
 		protected override void Dispose(bool disposing)
 		{
 			//	Close our files / handle
-            Unlock();
-
-			// Cleanup unmanaged resources
-			FormDirector.DisposeUnmanagedContent(ref worker);
+			try
+			{
+				Unlock();
+			}
+			finally
+			{
+				// Cleanup unmanaged resources, even when the close reported an error
+				FormDirector.DisposeUnmanagedContent(ref worker);
+			}
 
 		}
 		#endregion

@@ -329,7 +329,8 @@ namespace DorreVik.WinForms.FormDirector1
 				System.Drawing.Bitmap image =  (System.Drawing.Bitmap)value;
 
 				//get the pointer info for the bitmap
-				BitmapInfo bmi = FormDirector.GetBitmapInfo(image);
+				System.Drawing.Imaging.BitmapData bits;
+				BitmapInfo bmi = FormDirector.GetBitmapInfo(image, out bits);
 				
 				//get the ptr to the RGBQUAD array
 				RGBQUAD[] table = FormDirector.TranslateToGDIColorTable(image.Palette);
@@ -337,6 +338,8 @@ namespace DorreVik.WinForms.FormDirector1
 				//call the worker method to import the image into the raw buffer
 				result = WorkerImports.WorkerImportFromImage(this.worker, ref compressedDataPtr, ref resultCompressedLength,
 					ref imageWidth, ref imageHeight, ref horizontalResolution, ref verticalResolution, ref bmi, ref table[0]);
+				// The worker has read the pixels, so the bits are unlocked before the result is checked.
+				image.UnlockBits(bits);
 				if (result != 0)
 				{
 					ErrorHandler.HandleFormIoError(result);
