@@ -43,6 +43,16 @@ namespace DorreVik.Tests
 			Assert.Throws<InvalidEnumArgumentException>(() => formFix.ErrorLevel = (ErrorLevel)9);
 			Assert.Equal(ErrorNumber.Generic, Assert.Throws<FormFixException>(() => formFix.Licensing.UnlockRuntime(1, 2, 3, 4)).ErrorNumber);
 			Assert.Throws<FormFixException>(() => formFix.Licensing.UnlockWeb("key"));
+
+			// A second Dispose leaves alone the worker of a workspace made after the first.
+			FormFix disposed = new FormFix();
+			disposed.Dispose();
+			using (FormFix second = new FormFix())
+			using (Bitmap page = Page())
+			{
+				disposed.Dispose();
+				FormImage.FromBitmap(page, second).Dispose();
+			}
 		}
 
 		[Fact]

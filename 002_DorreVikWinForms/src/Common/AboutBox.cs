@@ -256,9 +256,8 @@ namespace DorreVik.WinForms.Common
 					advancedState = ((e.Button & MouseButtons.Right) != 0 ? advancedState + 1 : 0);
 					break;
 				case 2:
-					// The info box shows only for a non-empty WorkerInfo; WorkerInfo must be set
-					// before this point or Length is read on null.
-					if ((e.Button & MouseButtons.Left) != 0 && this.workerInfo.Length > 0)
+					// The info box shows only for a non-empty WorkerInfo; an unset one shows nothing.
+					if ((e.Button & MouseButtons.Left) != 0 && !String.IsNullOrEmpty(this.workerInfo))
 					{
 						// get information from the assembly
 						Assembly asm = Assembly.GetExecutingAssembly();

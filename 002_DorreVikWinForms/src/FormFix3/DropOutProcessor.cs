@@ -90,13 +90,13 @@ namespace DorreVik.WinForms.FormFix3
             }
             set
             {
-                // The cached value is updated before the native call, so a failed set still leaves
-                // the getter returning the new rectangle.
-                area = value;
+                // The cached value is updated only after the native call succeeds, so a failed set
+                // leaves the getter returning the engine's rectangle.
                 {
                     ErrorInfo errorInfo = new ErrorInfo();
-                    if (WorkerImports.WorkerDropOutProcessor_SetArea(pObject, area.X, area.Y, area.Width, area.Height, errorInfo) != 0)
+                    if (WorkerImports.WorkerDropOutProcessor_SetArea(pObject, value.X, value.Y, value.Width, value.Height, errorInfo) != 0)
                         FormFixException.ThrowErrorInfo(errorInfo);
+                    area = value;
                     GC.KeepAlive(this);
                 }
             }

@@ -143,6 +143,8 @@ namespace DorreVik.WinForms.FormFix3
                 WorkerImports.WorkerLogMessage(worker, "Object is being finalized, but should have been Disposed.", 0, errorInfo);
 			}
 			WorkerImports.WorkerDestroy(worker, errorInfo);
+			// A second Dispose then destroys nothing, even where a newer worker took this address.
+			worker = IntPtr.Zero;
 			// Unloads the DLL once the engine reports no remaining objects.
 			UnloadWorkerIfUnused();
 			GC.KeepAlive(this);
@@ -169,12 +171,11 @@ namespace DorreVik.WinForms.FormFix3
 				ErrorInfo errorInfo = new ErrorInfo();
 				IntPtr p;
 
-				// If getting the info fails, the error text is assigned but then overwritten by
-				// the next line.
+				// If getting the info fails, the error text is shown in its place.
 				if (WorkerImports.WorkerGetInfo(worker, out p, errorInfo) != 0)
 					info = errorInfo.Message;
-
-				info = Marshal.PtrToStringUni(p);
+				else
+					info = Marshal.PtrToStringUni(p);
 
                 GC.KeepAlive(this);
 
