@@ -30,11 +30,16 @@ namespace DorreVik.WinForms.FormDirector1 {
 		/// </summary>
 		public FormDirectorException(string message, Exception innerException) : base(message, innerException) {}
 		/// <summary>
-		/// Only the base Exception state is restored here. localErrorNumber is not written to
-		/// SerializationInfo, so an instance that has been serialized and read back reports Number
-		/// as 0. The constructor is protected so derived types can chain to it.
+		/// Restores the base Exception state and the error number that GetObjectData wrote. The
+		/// constructor is protected so derived types can chain to it.
 		/// </summary>
-		protected FormDirectorException(SerializationInfo info, StreamingContext context) : base(info, context) {}
+		protected FormDirectorException(SerializationInfo info, StreamingContext context) : base(info, context) {
+			localErrorNumber = info.GetInt32("Number");
+		}
+		public override void GetObjectData(SerializationInfo info, StreamingContext context) {
+			base.GetObjectData(info, context);
+			info.AddValue("Number", localErrorNumber);
+		}
 
 		/// <summary>
 		/// Number is read-only. Only the errorNumber constructors set it.

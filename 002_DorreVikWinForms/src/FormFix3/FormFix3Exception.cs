@@ -69,6 +69,20 @@ namespace DorreVik.WinForms.FormFix3
 			System.Runtime.Serialization.StreamingContext context) 
 			: base(info, context)
 		{
+			this.errorNumber = (ErrorNumber)info.GetInt32("ErrorNumber");
+		}
+
+		/// <summary>
+		/// Writes the error number with the exception's other data.
+		/// </summary>
+		/// <param name="info">Serialization information.</param>
+		/// <param name="context">Streaming context.</param>
+		public override void GetObjectData(
+			System.Runtime.Serialization.SerializationInfo info,
+			System.Runtime.Serialization.StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			info.AddValue("ErrorNumber", (int)this.errorNumber);
 		}
 
 		/// <summary>

@@ -32,10 +32,18 @@ namespace DorreVik.WinForms.SmartZone1 {
 		/// </summary>
 		public SmartZoneException (string message, Exception innerException) : base(message, innerException) {}
 		/// <summary>
-		/// Protected so each subtype can chain to it. Only the base state is rebuilt here; no field
-		/// of this class is read from info.
+		/// Protected so each subtype can chain to it. The base state and the error number that
+		/// GetObjectData wrote are rebuilt here.
 		/// </summary>
-		protected SmartZoneException (SerializationInfo info, StreamingContext context) : base(info, context) {}
+		protected SmartZoneException (SerializationInfo info, StreamingContext context) : base(info, context)
+		{
+			localErrorNumber = info.GetInt32("Number");
+		}
+		public override void GetObjectData (SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			info.AddValue("Number", localErrorNumber);
+		}
 
 		public int Number
 		{

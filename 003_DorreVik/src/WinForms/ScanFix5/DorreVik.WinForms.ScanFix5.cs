@@ -2027,8 +2027,8 @@ namespace DorreVik.WinForms.ScanFix5
 
 			try
 			{
-				// Any failure here, including an error returned by the worker, makes this method
-				// return an empty string instead of throwing.
+				// An error returned by the worker is thrown, so empty options are never returned in
+				// place of the chain.
 				retval = WorkerImports.WorkerWriteToStream(ScanFixId, err, out retStr);
 				GC.KeepAlive(this);
 
@@ -2041,7 +2041,7 @@ namespace DorreVik.WinForms.ScanFix5
 			catch(Exception e)
 			{
 				string exMsg = e.Message;
-				ret = "";
+				throw;
 			}
 
 			return ret;

@@ -60,7 +60,20 @@ namespace DorreVik.WinForms.ScanFix5
 		/// <param name="info"></param>
 		/// <param name="context"></param>
 		protected ScanFixException(SerializationInfo info, StreamingContext context) : base(info, context)
-		{}
+		{
+			errorNumber = info.GetInt32("Number");
+		}
+
+		/// <summary>
+		/// Writes the error number with the exception's other data
+		/// </summary>
+		/// <param name="info"></param>
+		/// <param name="context"></param>
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			info.AddValue("Number", errorNumber);
+		}
 
 		/// <summary>
 		/// Error number that originated from the worker dll
