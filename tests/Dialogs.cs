@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace DorreVik.Tests
@@ -13,9 +14,13 @@ namespace DorreVik.Tests
 			internal string Title;
 			internal Size LogoSize;
 			internal string WorkerInfo;
+			internal PictureBox Logo;
 		}
 
-		internal static Shown Show(System.Action showDialog)
+		/// <summary>
+		/// Shows the dialog and, before closing it, clicks its logo with the given buttons.
+		/// </summary>
+		internal static Shown Show(System.Action showDialog, params MouseButtons[] logoClicks)
 		{
 			Shown shown = null;
 			System.EventHandler close = (sender, e) =>
@@ -27,7 +32,16 @@ namespace DorreVik.Tests
 					shown = new Shown { Title = form.Text };
 					shown.WorkerInfo = form.GetType().GetProperty("WorkerInfo")?.GetValue(form) as string;
 					Collect(form, shown);
-					form.Close();
+					try
+					{
+						foreach (MouseButtons button in logoClicks)
+							typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+								.Invoke(shown.Logo, new object[] { new MouseEventArgs(button, 1, 5, 5, 0) });
+					}
+					finally
+					{
+						form.Close();
+					}
 					break;
 				}
 			};
@@ -48,7 +62,10 @@ namespace DorreVik.Tests
 			foreach (Control child in control.Controls)
 			{
 				if (child is PictureBox picture && picture.Image != null)
+				{
+					shown.Logo = picture;
 					shown.LogoSize = picture.Image.Size;
+				}
 				Collect(child, shown);
 			}
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 using DorreVik.Examples;
 using DorreVik.WinForms.SmartZone1;
 using Xunit;
@@ -58,7 +59,8 @@ namespace DorreVik.Tests
 			File.Delete(log);
 			Assert.Equal(new[] { "WorkerAnalyzeFieldBitmap1bpp: done", "WorkerAnalyzeField: error 8004" }, lines);
 
-			Dialogs.Shown shown = Dialogs.Show(smartZone.AboutBox);
+			// The hidden left, right, left clicks on the logo show nothing, since no worker text is set.
+			Dialogs.Shown shown = Dialogs.Show(smartZone.AboutBox, MouseButtons.Left, MouseButtons.Right, MouseButtons.Left);
 			Assert.Equal("About DorreVik.WinForms.SmartZone1", shown.Title);
 			Assert.Equal(new Size(233, 107), shown.LogoSize);
 		}
@@ -75,6 +77,7 @@ namespace DorreVik.Tests
 				Assert.Equal(10, first.NumberCharacters);
 				CharacterResult a = first.Character(0);
 				Assert.Equal("A", a.Text);
+				Assert.Equal("A", ((Result)a).Text);
 				Assert.InRange(a.Area.X, 15, 30);
 				Assert.InRange(a.Area.Height, 18, 30);
 				Assert.True(a.Confidence > 200 && a.NumberResults > 1, a.Confidence + " " + a.NumberResults);

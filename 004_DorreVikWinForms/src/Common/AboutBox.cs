@@ -237,8 +237,8 @@ namespace DorreVik.WinForms.Common
 					if ((e.Button & MouseButtons.Left) == MouseButtons.Left)
 					{
 					// Details are shown only when WorkerInfo has been set to a non-empty string
-					// before the third click.
-					if (workerInfo.Length > 0)
+					// before the third click; an unset one shows nothing.
+					if (!String.IsNullOrEmpty(workerInfo))
 					{ 
 						
 						Assembly assemblyLocal = Assembly.GetExecutingAssembly();

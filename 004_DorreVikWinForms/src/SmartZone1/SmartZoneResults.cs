@@ -23,7 +23,10 @@ namespace DorreVik.WinForms.SmartZone1
 		/// Text string containing result
 		/// </summary>
 		public virtual string Text 
-		{ get { return ""; } }
+		{
+			// CharacterResult hides this property to give it a setter, so its text is read here.
+			get { return this is CharacterResult ? ((CharacterResult)this).Text : ""; }
+		}
 
 		/// <summary>
 		/// Confidence indicator that measures the chance this result is correct.
@@ -235,8 +238,10 @@ namespace DorreVik.WinForms.SmartZone1
 			if (NumberResults > m_Confidences.Length)
 				m_Confidences = new int[NumberResults];
 
-			// The count is rebuilt from zero so it matches only the entries written in this pass.
+			// The count and strings are rebuilt from zero so they match only the entries written in
+			// this pass.
 			m_NumberResults = 0;
+			m_Strings.Clear();
 			for(int index = 0; index < NumberResults; index ++)
 			{
 				string tempString = "";
@@ -834,7 +839,7 @@ namespace DorreVik.WinForms.SmartZone1
 
 					string testChar = this.IndexToChar(i).ToString();
 
-					WorkerImports.WorkerCharacterSetIsContained(smartZoneId, testChar, out isContained);
+					ret = WorkerImports.WorkerCharacterSetIsContained(smartZoneId, testChar, out isContained);
 					if (ret != 0)
 						ErrorHandler.HandleError(ret);
 				
