@@ -78,7 +78,7 @@ namespace DorreVik.WinForms.FormDirector1 {
 	}
 	#endregion
 
-	#region InvalidParamterException
+	#region InvalidParameterException
 
 	/// <summary>
 	/// Invalid parameter exception.

@@ -28,7 +28,7 @@ namespace DorreVik.WinForms.FormDirector1
         private DataItemCollection otherDataItems;
 
         #endregion Private Data
-        #region Public Propeties
+        #region Public Properties
         /// <summary>
         /// Determines whether or not the <see cref="Field"/> has changed
         /// since it was last read from a form library file or written
@@ -42,24 +42,24 @@ namespace DorreVik.WinForms.FormDirector1
             {
                 if (this.hasChanged)
                 {
-                    return ((bool)true);
+                    return true;
                 }
                 if (this.construction.HasChanged)
                 {
-                    return ((bool)true);
+                    return true;
                 }
                 if (this.operations.HasChanged)
                 {
-                    return ((bool)true);
+                    return true;
                 }
                 if (this.otherDataItems.HasChanged)
                 {
-                    return ((bool)true);
+                    return true;
                 }
                 // Moving a field back to its saved rectangle makes it count as unchanged again.
                 if (!unchangedLocation.Equals(location))
                 {
-                    return ((bool)true);
+                    return true;
                 }
                 return false;
             }

@@ -207,25 +207,25 @@ namespace DorreVik.WinForms.FormDirector1
 		/// <summary>
 		/// Writes the information for this field collection to the form xml
 		/// </summary>        
-		/// <param name="intworker">
+		/// <param name="worker">
 		/// The worker object to write to
         /// </param>
-        internal void WriteToXml(IntPtr intworker)
+        internal void WriteToXml(IntPtr worker)
 		{
 			// All fields are written between one Begin/End pair in list order. Each field clears
 			// its own flags as it is written, but this collection's flag is not cleared here.
-			ErrorHandler.HandleFormIoError(WorkerImports.WorkerBeginFormFieldCollection(intworker));
+			ErrorHandler.HandleFormIoError(WorkerImports.WorkerBeginFormFieldCollection(worker));
 			foreach (Field element in this)
 			{
-				element.WriteToXml(intworker);
+				element.WriteToXml(worker);
 			}
-			ErrorHandler.HandleFormIoError(WorkerImports.WorkerEndFormFieldCollection(intworker));
+			ErrorHandler.HandleFormIoError(WorkerImports.WorkerEndFormFieldCollection(worker));
 		}
 
 		/// <summary>
 		/// Reads a field element from a form library file
 		/// </summary>        
-		/// <param name="intworker">
+		/// <param name="worker">
 		/// The worker object to read from
 		/// </param>
 		/// <param name="fName">
@@ -246,7 +246,7 @@ namespace DorreVik.WinForms.FormDirector1
 		/// <returns>
 		/// The index of the element in the FieldCollection
 		/// </returns>
-        internal int ReadFromXml(IntPtr intworker, string fName,
+        internal int ReadFromXml(IntPtr worker, string fName,
             int fX, int fY, int fWidth,
             int fHeight)
 		{

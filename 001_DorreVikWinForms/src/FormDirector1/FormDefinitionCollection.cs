@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using DorreVik.WinForms.FormDirector1;
 
 namespace DorreVik.WinForms.FormDirector1
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Globalization;
 using System.Threading;
-using DorreVik.WinForms.FormDirector1;
 
 namespace DorreVik.WinForms.FormDirector1
 {
@@ -276,47 +275,41 @@ namespace DorreVik.WinForms.FormDirector1
 		/// </exception>
 		public override void Write()
 		{
-			try
+			lock(this)
 			{
-				lock(this)
+				// Writing needs the lock handle; no file is opened implicitly here.
+				if(fileHandle==IntPtr.Zero)
 				{
-					// Writing needs the lock handle; no file is opened implicitly here.
-					if(fileHandle==IntPtr.Zero)
-					{
-						throw new FileNotLockedException("The FormDefinition is not locked. FormDefinition objects must be locked before they can be written to.");
-					}
-					//connect writer to file
-					ErrorHandler.HandleFormIoError(WorkerImports.WorkerSetWriterFileHandle(worker,fileHandle));
-					//add header and store name
-					ErrorHandler.HandleFormIoError(WorkerImports.WorkerBeginFormFile(worker,Name));
-					//iterate within field collection
-					Fields.WriteToXml(worker);
-					//iterate over template image elements
-					TemplateImages.WriteToXml(worker);
-					//collect together operations
-					ErrorHandler.HandleFormIoError(WorkerImports.WorkerBeginFormOperationCollection(worker));
-					// Each collection is bracketed by begin and end calls, and the writer expects
-					// this exact order of header, fields, images, operations, other data and end.
-					foreach(DataItem di in Operations)
-					{
-						ErrorHandler.HandleFormIoError(WorkerImports.WorkerWriteFormOperation(worker,di.Type,di.Content));
-					}
-					ErrorHandler.HandleFormIoError(WorkerImports.WorkerEndFormOperationCollection(worker));
-					//collect together other data items
-					ErrorHandler.HandleFormIoError(WorkerImports.WorkerBeginFormOtherDataItemCollection(worker));
-					foreach(DataItem di in OtherDataItems)
-					{
-						ErrorHandler.HandleFormIoError(WorkerImports.WorkerWriteFormOtherDataItem(worker,di.Type,di.Content));
-					}
-					ErrorHandler.HandleFormIoError(WorkerImports.WorkerEndFormOtherDataItemCollection(worker));
-					//terminate form element
-					ErrorHandler.HandleFormIoError(WorkerImports.WorkerEndFormFile(worker));
+					throw new FileNotLockedException("The FormDefinition is not locked. FormDefinition objects must be locked before they can be written to.");
 				}
-				HasChanged=false;
+				//connect writer to file
+				ErrorHandler.HandleFormIoError(WorkerImports.WorkerSetWriterFileHandle(worker,fileHandle));
+				//add header and store name
+				ErrorHandler.HandleFormIoError(WorkerImports.WorkerBeginFormFile(worker,Name));
+				//iterate within field collection
+				Fields.WriteToXml(worker);
+				//iterate over template image elements
+				TemplateImages.WriteToXml(worker);
+				//collect together operations
+				ErrorHandler.HandleFormIoError(WorkerImports.WorkerBeginFormOperationCollection(worker));
+				// Each collection is bracketed by begin and end calls, and the writer expects
+				// this exact order of header, fields, images, operations, other data and end.
+				foreach(DataItem di in Operations)
+				{
+					ErrorHandler.HandleFormIoError(WorkerImports.WorkerWriteFormOperation(worker,di.Type,di.Content));
+				}
+				ErrorHandler.HandleFormIoError(WorkerImports.WorkerEndFormOperationCollection(worker));
+				//collect together other data items
+				ErrorHandler.HandleFormIoError(WorkerImports.WorkerBeginFormOtherDataItemCollection(worker));
+				foreach(DataItem di in OtherDataItems)
+				{
+					ErrorHandler.HandleFormIoError(WorkerImports.WorkerWriteFormOtherDataItem(worker,di.Type,di.Content));
+				}
+				ErrorHandler.HandleFormIoError(WorkerImports.WorkerEndFormOtherDataItemCollection(worker));
+				//terminate form element
+				ErrorHandler.HandleFormIoError(WorkerImports.WorkerEndFormFile(worker));
 			}
-			finally
-			{
-			}
+			HasChanged=false;
 		}
 		/// <summary>
 		/// A method to initialise the event delegates handling all form definition parsing through SAX
@@ -342,9 +335,9 @@ namespace DorreVik.WinForms.FormDirector1
 		{
 			// The invariant culture reads the version as "1.5" with a period whatever the thread's
 			// culture is.
-			System.Globalization.CultureInfo myCIintl = new System.Globalization.CultureInfo("");
+			System.Globalization.CultureInfo invariantCulture = new System.Globalization.CultureInfo("");
 		
-			fileVersion = Convert.ToDouble(version,myCIintl);
+			fileVersion = Convert.ToDouble(version,invariantCulture);
 			Name=name;
 		}
 		private void OnFormDefField(IntPtr Instance,string name, int x, int y, int width, int height, out int fieldId)

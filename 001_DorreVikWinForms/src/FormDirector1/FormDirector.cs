@@ -5,7 +5,6 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using System.IO;
 using System.Runtime.InteropServices;
-using DorreVik.WinForms.FormDirector1;
 
 namespace DorreVik.WinForms.FormDirector1
 {
@@ -76,7 +75,7 @@ namespace DorreVik.WinForms.FormDirector1
         {
             int tRet;
             int tRun;
-            string tUsed;
+            string initWorkerString;
             lock (dllProtector)
             {
                 tRet = 0;
@@ -93,10 +92,10 @@ namespace DorreVik.WinForms.FormDirector1
                 }
                 // Version details of the component and runtime are handed to the native engine at
                 // initialisation.
-                tUsed = "Version:  " + this.GetType().Assembly.GetName().Version.ToString();
-                tUsed += "\n.NET Runtime Version:  " + new Object().GetType().Assembly.GetName().Version.ToString();
-                tUsed += "\nComponent:  " + this.GetType().Assembly.CodeBase;
-                tRet = WorkerImports.WorkerInitialize(out worker, tUsed);
+                initWorkerString = "Version:  " + this.GetType().Assembly.GetName().Version.ToString();
+                initWorkerString += "\n.NET Runtime Version:  " + new Object().GetType().Assembly.GetName().Version.ToString();
+                initWorkerString += "\nComponent:  " + this.GetType().Assembly.CodeBase;
+                tRet = WorkerImports.WorkerInitialize(out worker, initWorkerString);
                 if (tRet != 0)
                 {
                     ErrorHandler.HandleFormIoError(tRet);
@@ -188,7 +187,6 @@ namespace DorreVik.WinForms.FormDirector1
 					// this holder's pointer is cleared.
 					if(WorkerImports.WorkerDeleteReference(worker)==0)
 					{
-						result=0;
 						result=WorkerImports.WorkerDestroy(worker);
 						if (result != 0)
 						{
@@ -232,9 +230,9 @@ namespace DorreVik.WinForms.FormDirector1
 		/// </summary>
 		public void AboutBox()
 		{	
-			using (Common.AboutBox Version = new Common.AboutBox())
+			using (Common.AboutBox aboutBox = new Common.AboutBox())
 			{
-				Version.ShowDialog();
+				aboutBox.ShowDialog();
 			}
 		}
 

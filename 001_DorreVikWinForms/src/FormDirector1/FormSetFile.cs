@@ -24,7 +24,7 @@ namespace DorreVik.WinForms.FormDirector1
 		/// <summary>
 		/// Passed as the extra argument to every event registration below; it stays zero.
 		/// </summary>
-		private nint USELESS_PARAM = IntPtr.Zero;
+		private IntPtr USELESS_PARAM = IntPtr.Zero;
        	private string filename = "";
 		private string newFormFilenamePrefix = "form";
 		private string newFormFilenameSuffix = ".frd";
@@ -42,12 +42,12 @@ namespace DorreVik.WinForms.FormDirector1
 		/// Shared worker handle from the owning FormDirector. The constructor adds a reference and
 		/// Dispose releases it, so the two must stay paired.
 		/// </summary>
-		private nint worker = IntPtr.Zero;
+		private IntPtr worker = IntPtr.Zero;
 		/// <summary>
 		/// Nonzero exactly while the file is locked; Lock, Unlock, IsLocked, Filename and Write all
 		/// key off this.
 		/// </summary>
-		private nint fileHandle = IntPtr.Zero;
+		private IntPtr fileHandle = IntPtr.Zero;
 		/// <summary>
 		/// Stays 0 until a read reaches the root element callback.
 		/// </summary>
@@ -108,7 +108,7 @@ namespace DorreVik.WinForms.FormDirector1
 		
 	#region Properties
 
-		internal nint Worker
+		internal IntPtr Worker
 		{
 			get
 			{
@@ -297,7 +297,7 @@ namespace DorreVik.WinForms.FormDirector1
 			OtherDataItems.Clear();
 			// Local copy: when unlocked, a temporary read-only handle is opened into it and closed
 			// afterwards; when locked, the locked handle is used and left open.
-			nint fileHandle = this.fileHandle;
+			IntPtr fileHandle = this.fileHandle;
 
 			//	read the actual file.
 			lock(this)
@@ -345,108 +345,102 @@ namespace DorreVik.WinForms.FormDirector1
 		///<seealso cref="DorreVik.WinForms.FormDirector1.FormSetFile.Read" />
 		public override void Write()
 		{
-			try
+			lock (this)
 			{
-				lock (this)
+				// Unlike Read, writing never opens a file itself; Lock must have been called
+				// first.
+				if ( IntPtr.Zero == fileHandle )
 				{
-					// Unlike Read, writing never opens a file itself; Lock must have been called
-					// first.
-					if ( 0x00 == fileHandle )
-					{
-						throw new FileNotLockedException("The FormSet is not locked. FormSet objects must be locked before they can be written to.");
-					}
+					throw new FileNotLockedException("The FormSet is not locked. FormSet objects must be locked before they can be written to.");
+				}
 
-					// The writer is bound to the locked handle before any element is begun.
-					ErrorHandler.HandleFormIoError
-						(
-						WorkerImports.WorkerSetWriterFileHandle(worker, fileHandle)
-						);
+				// The writer is bound to the locked handle before any element is begun.
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerSetWriterFileHandle(worker, fileHandle)
+					);
 
-					// Begin and End calls must stay balanced and in this order: definitions,
-					// operations, identification, other data items. If any step throws, HasChanged
-					// stays true and the file may be partly written.
-					ErrorHandler.HandleFormIoError
-						(
-						WorkerImports.WorkerBeginFormSetFile(worker, Name)
-						);
+				// Begin and End calls must stay balanced and in this order: definitions,
+				// operations, identification, other data items. If any step throws, HasChanged
+				// stays true and the file may be partly written.
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerBeginFormSetFile(worker, Name)
+					);
 
-					ErrorHandler.HandleFormIoError
-						(
-						WorkerImports.WorkerBeginFormSetFormDefinitionCollection(worker)
-						);
-							
-					// Only each definition's filename is written, not its contents. Each entry is
-					// cast to FormDefinitionFile, so any other FormDefinition in the list raises
-					// InvalidCastException.
-					foreach(FormDefinitionFile formDefinition in FormDefinitions)
-					{
-						//  Write the current item, which as of now, is the FormDefinitionFilename...
-						ErrorHandler.HandleFormIoError
-							(
-							WorkerImports.WorkerWriteFormSetFormDefinition(worker, formDefinition.Filename)
-							);
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerBeginFormSetFormDefinitionCollection(worker)
+					);
 						
-					}
+				// Only each definition's filename is written, not its contents. Each entry is
+				// cast to FormDefinitionFile, so any other FormDefinition in the list raises
+				// InvalidCastException.
+				foreach(FormDefinitionFile formDefinition in FormDefinitions)
+				{
+					//  Write the current item, which as of now, is the FormDefinitionFilename...
+					ErrorHandler.HandleFormIoError
+						(
+						WorkerImports.WorkerWriteFormSetFormDefinition(worker, formDefinition.Filename)
+						);
 					
-					ErrorHandler.HandleFormIoError
-						(
-						WorkerImports.WorkerEndFormSetFormDefinitionCollection(worker)
-						);
+				}
+				
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerEndFormSetFormDefinitionCollection(worker)
+					);
 
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerBeginFormSetOperationCollection(worker)
+					);
+						
+				foreach(DataItem operation in Operations)
+				{
 					ErrorHandler.HandleFormIoError
 						(
-						WorkerImports.WorkerBeginFormSetOperationCollection(worker)
-						);
-							
-					foreach(DataItem operation in Operations)
-					{
-						ErrorHandler.HandleFormIoError
-							(
-							WorkerImports.WorkerWriteFormSetOperation(worker, operation.Type, operation.Content)
-							);
-					}
-							
-					ErrorHandler.HandleFormIoError
-						(
-						WorkerImports.WorkerEndFormSetOperationCollection(worker)
-						);
-
-					// Identification is a single element, written without a surrounding
-					// collection.
-					ErrorHandler.HandleFormIoError
-						(
-						WorkerImports.WorkerWriteFormSetIdentification(worker, Identification.Type, Identification.Content)
-						);
-
-					ErrorHandler.HandleFormIoError
-						(
-						WorkerImports.WorkerBeginFormSetOtherDataItemCollection(worker)
-						);
-							
-					foreach(DataItem otherDataItem in OtherDataItems)
-					{
-						ErrorHandler.HandleFormIoError
-							(
-							WorkerImports.WorkerWriteFormSetOtherDataItem(worker, otherDataItem.Type, otherDataItem.Content)
-							);
-					}
-
-					ErrorHandler.HandleFormIoError
-						(
-						WorkerImports.WorkerEndFormSetOtherDataItemCollection(worker)
-						);
-					ErrorHandler.HandleFormIoError
-						(
-						WorkerImports.WorkerEndFormSetFile(worker)
+						WorkerImports.WorkerWriteFormSetOperation(worker, operation.Type, operation.Content)
 						);
 				}
-				//  Once we have done all our writes, set the HasChanged flag back
-				//  to false...
-				HasChanged = false;
+						
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerEndFormSetOperationCollection(worker)
+					);
+
+				// Identification is a single element, written without a surrounding
+				// collection.
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerWriteFormSetIdentification(worker, Identification.Type, Identification.Content)
+					);
+
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerBeginFormSetOtherDataItemCollection(worker)
+					);
+						
+				foreach(DataItem otherDataItem in OtherDataItems)
+				{
+					ErrorHandler.HandleFormIoError
+						(
+						WorkerImports.WorkerWriteFormSetOtherDataItem(worker, otherDataItem.Type, otherDataItem.Content)
+						);
+				}
+
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerEndFormSetOtherDataItemCollection(worker)
+					);
+				ErrorHandler.HandleFormIoError
+					(
+					WorkerImports.WorkerEndFormSetFile(worker)
+					);
 			}
-			finally
-			{
-			}
+			//  Once we have done all our writes, set the HasChanged flag back
+			//  to false...
+			HasChanged = false;
 		}
 
 		///<summary>
@@ -465,7 +459,7 @@ namespace DorreVik.WinForms.FormDirector1
 		public override FormDefinition CreateNewForm()
 		{
 			// Receives the worker's new filename as a pointer to a UTF-16 string, or zero.
-			nint	prefix = IntPtr.Zero;
+			IntPtr	newFileNamePointer = IntPtr.Zero;
 			FormDefinitionFile formDefinition = null;
 
 			//  Create the formDefinition, and get the new filename, then we'll
@@ -474,18 +468,18 @@ namespace DorreVik.WinForms.FormDirector1
 				(
 				WorkerImports.WorkerCreateNewFormDefinitionFile
 				(
-				worker, this.filename, newFormFilenamePrefix, newFormFilenameSuffix, out prefix
+				worker, this.filename, newFormFilenamePrefix, newFormFilenameSuffix, out newFileNamePointer
 				)
 				);
 
 			// A zero pointer or an empty string gives a null return and nothing is added to
 			// FormDefinitions.
 			string newFileName = "";			
-			//  Check to see if prefix returned by a pointer to a null-character...
-			//  If it is, the string will be "", if there is a prefix we'll assign
+			//  Check to see if the new filename returned by a pointer to a null-character...
+			//  If it is, the string will be "", if there is a filename we'll assign
 			//  it to the temporary string we're using to create the lil' fella...
-			if ( prefix != IntPtr.Zero )
-				newFileName = Marshal.PtrToStringUni( prefix );
+			if ( newFileNamePointer != IntPtr.Zero )
+				newFileName = Marshal.PtrToStringUni( newFileNamePointer );
 			
 			//  Add the newly created formDefinition into our collection...
 			if (newFileName.Length > 0)
@@ -527,7 +521,7 @@ namespace DorreVik.WinForms.FormDirector1
 		/// the result does not follow the user's locale. A null version gives 0.0; a malformed one
 		/// throws FormatException from inside the parse callback.
 		/// </summary>
-		private void OnFormSet(nint Instance, string version, string name, string xmlns)
+		private void OnFormSet(IntPtr Instance, string version, string name, string xmlns)
 		{
 			//	Event occurs from a type of XML tag for the parser
 			System.Globalization.CultureInfo  culture = new System.Globalization.CultureInfo("");
@@ -544,7 +538,7 @@ namespace DorreVik.WinForms.FormDirector1
 		/// Each definition element becomes a FormDefinitionFile holding only its filename; its
 		/// contents are not read here.
 		/// </summary>
-		private void OnFormSetFormDefinition(nint Instance, string filename)
+		private void OnFormSetFormDefinition(IntPtr Instance, string filename)
 		{
 			//	Event occurs from a type of XML tag for the parser
 			FormDefinitionFile formDefinition = new FormDefinitionFile(this);
@@ -553,19 +547,19 @@ namespace DorreVik.WinForms.FormDirector1
 			
 		}
 
-		private void OnFormSetOperation(nint Instance, string type, string content)
+		private void OnFormSetOperation(IntPtr Instance, string type, string content)
 		{
 			//	Event occurs from a type of XML tag for the parser
 			Operations.ReadFromXml(type, content);
 		}
 
-		private void OnFormSetIdentification(nint Instance, string type, string content)
+		private void OnFormSetIdentification(IntPtr Instance, string type, string content)
 		{
 			//	Event occurs from a type of XML tag for the parser
 			Identification.ReadFromXml(type, content);
 		}
 
-		private void OnFormSetOtherDataItem(nint Instance, string type, string content)
+		private void OnFormSetOtherDataItem(IntPtr Instance, string type, string content)
 		{
 			//	Event occurs from a type of XML tag for the parser
 			OtherDataItems.ReadFromXml(type, content);

@@ -59,10 +59,10 @@ namespace DorreVik.WinForms.FormDirector1
         }
        
 		//for deserialization
-		internal TemplateImage(System.IntPtr intworker)
+		internal TemplateImage(System.IntPtr worker)
 		{
             // Same rule as the public constructor, applied to a raw worker pointer.
-            worker = intworker;
+            this.worker = worker;
 
 			if (this.worker != IntPtr.Zero)
 			{
@@ -129,7 +129,7 @@ namespace DorreVik.WinForms.FormDirector1
         /// <summary>
         /// Write the template image as part of the Transpector Form XML
         /// </summary>
-        internal void WriteToXml(System.IntPtr intworker)
+        internal void WriteToXml(System.IntPtr worker)
         {
             if (this.CompressedData != null)
             {
@@ -138,7 +138,7 @@ namespace DorreVik.WinForms.FormDirector1
                 // Nothing is written while CompressedData is null. Width, height and resolutions
                 // come from the last import or ReadFromXml. The worker used is the one passed in,
                 // not this.worker.
-                int result = WorkerImports.WorkerWriteFormTemplateImage(intworker, this.Type, this.CompressedData, this.CompressedData.Length,
+                int result = WorkerImports.WorkerWriteFormTemplateImage(worker, this.Type, this.CompressedData, this.CompressedData.Length,
                     this.Width, this.Height, this.HorizontalResolution,
                     this.VerticalResolution);
             
@@ -326,7 +326,7 @@ namespace DorreVik.WinForms.FormDirector1
                     return;
                 }
 
-				System.Drawing.Bitmap image =  (System.Drawing.Bitmap)value;
+				System.Drawing.Bitmap image = value;
 
 				//get the pointer info for the bitmap
 				System.Drawing.Imaging.BitmapData bits;
@@ -352,7 +352,7 @@ namespace DorreVik.WinForms.FormDirector1
 				{
 					// The native buffer is copied before it is freed with the worker's own
 					// deallocator. Reversing these two steps would read freed memory.
-					this.compressedData = new byte[Convert.ToUInt32(resultCompressedLength)];
+					this.compressedData = new byte[resultCompressedLength];
 					Marshal.Copy(compressedDataPtr, this.compressedData, 0, this.compressedData.Length);
 
 					WorkerImports.WorkerDeleteNativeMemory(this.worker, compressedDataPtr);
@@ -411,11 +411,8 @@ namespace DorreVik.WinForms.FormDirector1
 			}
             set
             {
-				//bitmap handle
-				IntPtr hbitmap = value;
-				
 				// A zero handle is a no-op and the flag stays unchanged.
-				if(hbitmap == IntPtr.Zero)
+				if(value == IntPtr.Zero)
 				{
 					return;
 				}
@@ -428,7 +425,7 @@ namespace DorreVik.WinForms.FormDirector1
                 result = WorkerImports.WorkerImportFromHbitmap(this.worker, ref compressedDataPtr, 
                     ref resultCompressedLength, ref imageWidth,
                     ref imageHeight, ref horizontalResolution, 
-                    ref verticalResolution, hbitmap);
+                    ref verticalResolution, value);
                 
 				if (result != 0)
 				{
@@ -438,7 +435,7 @@ namespace DorreVik.WinForms.FormDirector1
 				// Same copy-then-free order as the Bitmap setter.
 				if(resultCompressedLength > 0 && compressedDataPtr != IntPtr.Zero)
 				{
-					this.compressedData = new byte[Convert.ToUInt32(resultCompressedLength)];
+					this.compressedData = new byte[resultCompressedLength];
 					Marshal.Copy(compressedDataPtr, this.compressedData, 0, this.compressedData.Length);
 
 					WorkerImports.WorkerDeleteNativeMemory(this.worker, compressedDataPtr);
@@ -481,11 +478,8 @@ namespace DorreVik.WinForms.FormDirector1
 				int resultCompressedLength = 0;
 				IntPtr compressedDataPtr = IntPtr.Zero;
 
-				//passed in param
-				IntPtr hdib = value;
-
 				//don't even bother calling anything
-				if(hdib == IntPtr.Zero) 
+				if(value == IntPtr.Zero) 
 				{
 					return;
 				}
@@ -495,7 +489,7 @@ namespace DorreVik.WinForms.FormDirector1
                     ref imageWidth, ref imageHeight,
                     ref horizontalResolution, 
                     ref verticalResolution, 
-					hdib);
+					value);
 
 				if (result != 0)
 				{
@@ -505,7 +499,7 @@ namespace DorreVik.WinForms.FormDirector1
 				// Same copy-then-free order as the Bitmap setter.
 				if(resultCompressedLength > 0 && compressedDataPtr != IntPtr.Zero)
 				{
-					this.compressedData = new byte[Convert.ToUInt32(resultCompressedLength)];
+					this.compressedData = new byte[resultCompressedLength];
 
 					Marshal.Copy(compressedDataPtr, this.compressedData, 0, this.compressedData.Length);
 

@@ -221,24 +221,24 @@ namespace DorreVik.WinForms.FormDirector1
 		
 		//  This methods writes the TemplateImageCollection to an XML file...
 		//  The XML file is presumed to be opened and locked by the Writer...
-		internal void WriteToXml(nint intworker)
+		internal void WriteToXml(IntPtr worker)
 		{
             //  Write out to XML stream.
 			ErrorHandler.HandleFormIoError
 				(
-				WorkerImports.WorkerBeginFormTemplateImageCollection(intworker)
+				WorkerImports.WorkerBeginFormTemplateImageCollection(worker)
 				);
 				
 			// Images are written in list order inside one Begin/End pair; an error from an image
 			// leaves the collection flag as it was.
 			foreach(TemplateImage ti in this)
 			{
-				ti.WriteToXml(intworker);
+				ti.WriteToXml(worker);
 			}
 
 			ErrorHandler.HandleFormIoError
 				(
-				WorkerImports.WorkerEndFormTemplateImageCollection(intworker)
+				WorkerImports.WorkerEndFormTemplateImageCollection(worker)
 				);
 			
 			// Only the collection's own flag is cleared; HasChanged still reports true if any
@@ -249,11 +249,11 @@ namespace DorreVik.WinForms.FormDirector1
 		//  This method reads the TemplateImageCollection from the an existing XML File
 		//  The XML file is presumed to be opened and locked by the Reader...  This method
 		//  is invoked via an Event that is fired when a TemplatImage appears in the XML reader read position.
-		internal void ReadFromXml(nint intworker, string type, byte [] compressedImage, int length, int imgWidth, int imgHeight,
+		internal void ReadFromXml(IntPtr worker, string type, byte [] compressedImage, int length, int imgWidth, int imgHeight,
 			float resX, float resY)
 		{
 			//  First create the new TemplateImage Object...
-			TemplateImage templateImage = new TemplateImage( intworker );
+			TemplateImage templateImage = new TemplateImage( worker );
 			// Add marks the collection changed; that flag is cleared below so loaded images do not
 			// count as edits. If the image read throws, the image stays in the list and the flag
 			// stays set.
@@ -289,7 +289,7 @@ namespace DorreVik.WinForms.FormDirector1
 			for (int j = 0; j < Count && ( index + j ) < array.Length; j ++)
 			{
 				// j is boxed as int, so the indexer takes its ordinal path.
-				array[ j + index ] = (TemplateImage)this[j];
+				array[ j + index ] = this[j];
 			}
 		}
 		

@@ -554,13 +554,6 @@ namespace DorreVik.WinForms.FormDirector1
                         throw exc;
                     }
                 }
-                catch (Exception exc)
-                {
-                    throw exc;
-                }
-                finally
-                {
-                }                
             }
         }
     
