@@ -69,12 +69,12 @@ namespace DorreVik.WinForms.FormFix3
                 ErrorInfo errorInfo = new ErrorInfo();
                 // The DLL must be loaded from resources before any other worker import is called.
                 WorkerImports.LoadWorkerDllFromResource();
-                int designtimeFlag;
+                int runtimeFlag;
                 // The engine flag is 0 at design time and 1 at run time.
                 if (DesignMode)
-                    designtimeFlag = 0;
+                    runtimeFlag = 0;
                 else
-                    designtimeFlag = 1;
+                    runtimeFlag = 1;
 
                 // Startup text handed to the engine: component version, .NET runtime version and
                 // the component's path.
@@ -84,7 +84,7 @@ namespace DorreVik.WinForms.FormFix3
 
                 if (WorkerImports.WorkerInitialize(out this.worker, initWorkerString, errorInfo) != 0)
                     FormFixException.ThrowErrorInfo(errorInfo);
-                if (WorkerImports.WorkerSetRunTime(worker, designtimeFlag, errorInfo) != 0)
+                if (WorkerImports.WorkerSetRunTime(worker, runtimeFlag, errorInfo) != 0)
                     FormFixException.ThrowErrorInfo(errorInfo);
                 // Kept in a field so the delegate is not collected while native code still holds
                 // the callback pointer.
@@ -165,7 +165,7 @@ namespace DorreVik.WinForms.FormFix3
 		/// </summary>
 		public void AboutBox()
 		{
-			using (DorreVik.WinForms.Common.AboutBox aboutBox = new Common.AboutBox())
+			using (Common.AboutBox aboutBox = new Common.AboutBox())
 			{
 				string info;
 				ErrorInfo errorInfo = new ErrorInfo();

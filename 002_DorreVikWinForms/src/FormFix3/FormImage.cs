@@ -37,12 +37,12 @@ namespace DorreVik.WinForms.FormFix3
 			bool minIsBlack = true;
 			if (bitmap.Palette.Entries.Length == 2)
 			{
-				Color prodBlack = bitmap.Palette.Entries [0];
-				Color prodWhite = bitmap.Palette.Entries [1];
+				Color zeroColor = bitmap.Palette.Entries [0];
+				Color oneColor = bitmap.Palette.Entries [1];
 				// Compares the two palette entries so that an inverted palette is reported to the
 				// engine; if both are equally bright the flag is false.
-				minIsBlack = prodBlack.GetBrightness () <
-					prodWhite.GetBrightness ();
+				minIsBlack = zeroColor.GetBrightness () <
+					oneColor.GetBrightness ();
 			}
 			// The native object is created before locking, so any later failure must dispose it in
 			// the catch below or it would leak.
@@ -311,10 +311,9 @@ namespace DorreVik.WinForms.FormFix3
 			//this code is here so we can check the resolution
 			ErrorInfo error = new ErrorInfo ();
 			IntPtr hbitmap = IntPtr.Zero;
-			int errorCode = 0;
 			// The result code is kept and checked inside the try, so the finally block still runs
 			// DeleteObject on the handle.
-			errorCode = WorkerImports.WorkerFormImage_ToHbitmap 
+			int errorCode = WorkerImports.WorkerFormImage_ToHbitmap 
 				(pObject, out hbitmap, release ? 1 : 0, error);
 
 			try

@@ -241,15 +241,15 @@ namespace DorreVik.WinForms.FormFix3
 			{
 				errorInfo.Number = (int) e.ErrorNumber;
 				errorInfo.Message = e.Message;
-				return 1;
+				return WorkerImports.WORKER_NOT_SUCCESSFUL;
 			}
 			catch (Exception e)
 			{
 				errorInfo.Number = (int) ErrorNumber.Generic;
 				errorInfo.Message = e.Message;
-				return 1;
+				return WorkerImports.WORKER_NOT_SUCCESSFUL;
 			}
-			return 0;
+			return WorkerImports.WORKER_SUCCESSFUL;
 		}
 
 		private int ReadDataItemCallback (string Type,
@@ -264,7 +264,7 @@ namespace DorreVik.WinForms.FormFix3
 				// stays IntPtr.Zero.
 				if (readDataItemHandler == null)
 				{
-					return 0;
+					return WorkerImports.WORKER_SUCCESSFUL;
 				}
 
 				DataItemEventArgs e =
@@ -281,15 +281,15 @@ namespace DorreVik.WinForms.FormFix3
 			{
 				errorInfo.Number = (int) e.ErrorNumber;
 				errorInfo.Message = e.Message;
-				return 1;
+				return WorkerImports.WORKER_NOT_SUCCESSFUL;
 			}
 			catch (Exception e)
 			{
 				errorInfo.Number = (int) ErrorNumber.Generic;
 				errorInfo.Message = e.Message;
-				return 1;
+				return WorkerImports.WORKER_NOT_SUCCESSFUL;
 			}
-			return 0;
+			return WorkerImports.WORKER_SUCCESSFUL;
 		}
 
 		private int ReadFormImageCallback (string Type, 
@@ -331,16 +331,16 @@ namespace DorreVik.WinForms.FormFix3
 			{
 				errorInfo.Number = (int) e.ErrorNumber;
 				errorInfo.Message = e.Message;
-				return 1;
+				return WorkerImports.WORKER_NOT_SUCCESSFUL;
 			}
 			catch (Exception e)
 			{
 				errorInfo.Number = (int) ErrorNumber.Generic;
 				errorInfo.Message = e.Message;
-				return 1;
+				return WorkerImports.WORKER_NOT_SUCCESSFUL;
 			}
 
-			return 0;
+			return WorkerImports.WORKER_SUCCESSFUL;
 		}
 
 		/// <summary>
@@ -370,15 +370,15 @@ namespace DorreVik.WinForms.FormFix3
 			{
 				errorInfo.Number = (int) e.ErrorNumber;
 				errorInfo.Message = e.Message;
-				return 1;
+				return WorkerImports.WORKER_NOT_SUCCESSFUL;
 			}
 			catch (Exception e)
 			{
 				errorInfo.Number = (int) ErrorNumber.Generic;
 				errorInfo.Message = e.Message;
-				return 1;
+				return WorkerImports.WORKER_NOT_SUCCESSFUL;
 			}
-			return 0;
+			return WorkerImports.WORKER_SUCCESSFUL;
 		}
 
 		#endregion

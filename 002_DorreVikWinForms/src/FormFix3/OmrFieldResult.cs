@@ -149,7 +149,7 @@ namespace DorreVik.WinForms.FormFix3
 
             // Reused for every segment, so each native call must overwrite it in full; a failed
             // segment's Text is whatever that call left in it.
-            StringBuilder strSegmentReult = new StringBuilder(FormFix.MAXSTRING);
+            StringBuilder strSegmentResult = new StringBuilder(FormFix.MAXSTRING);
 
             // for each segment in the Field, get the result and confidence
 
@@ -163,7 +163,7 @@ namespace DorreVik.WinForms.FormFix3
                 int iConfidence = 0;
                 int iError = 0;
 
-                if (WorkerImports.WorkerOMRProcessor_GetFieldSegmentResult(pObject, i, strSegmentReult, FormFix.MAXSTRING, out iConfidence, out iError, error) != (int)ErrorCodes.ERR_SUCCESS)
+                if (WorkerImports.WorkerOMRProcessor_GetFieldSegmentResult(pObject, i, strSegmentResult, FormFix.MAXSTRING, out iConfidence, out iError, error) != (int)ErrorCodes.ERR_SUCCESS)
                 {
                     FormFixException.ThrowErrorInfo(error);
                 }
@@ -171,10 +171,10 @@ namespace DorreVik.WinForms.FormFix3
                 // if no error - put result in result accumulator and get multi-mark values (if in multi-mark scheme)
                 // otherwise, omit from result accumulator and leave multi-mark collection empty
 
-                if (iError == (int)ErrorCodes.ERR_SUCCESS)
+                if (iError == WorkerImports.OMR_NO_SEGMENT_ERROR)
                 {
                     // add to field result
-                    m_strFieldResult.Append(strSegmentReult);
+                    m_strFieldResult.Append(strSegmentResult);
 
                     if (bMultiMark)
                     {
@@ -207,9 +207,9 @@ namespace DorreVik.WinForms.FormFix3
 
                 // Built after the multi-mark values are read because the constructor copies them;
                 // it is created even for failed segments.
-                OmrSegmentResult segment = new OmrSegmentResult(strSegmentReult.ToString(),iConfidence,strValues);
+                OmrSegmentResult segment = new OmrSegmentResult(strSegmentResult.ToString(),iConfidence,strValues);
 
-                if (iError == (int)ErrorCodes.ERR_SUCCESS)
+                if (iError == WorkerImports.OMR_NO_SEGMENT_ERROR)
                 {
                     // Every segment is given the same bubble count, read once for the whole field.
                     for (int j = 0; j < iNumSegmentBubbles; j++)

@@ -26,7 +26,7 @@ namespace DorreVik.WinForms.FormFix3
         internal const FormModel OMR_PROCESSOR_FORMMODEL_DEFAULT = null;
         internal const string OMR_PROCESSOR_UNMARKEDSEGMENTRESULT_DEFAULT = " ";
         internal const string OMR_PROCESSOR_MULTIMARKDELIMITER_DEFAULT = ",";
-        internal const OmrAnalysisComparisonMethod OMR_PROCESSOR_ANALASYSCOMPARISONMETHOD_DEFAULT = OmrAnalysisComparisonMethod.None;
+        internal const OmrAnalysisComparisonMethod OMR_PROCESSOR_ANALYSISCOMPARISONMETHOD_DEFAULT = OmrAnalysisComparisonMethod.None;
         internal const OmrMultiSegmentReadDirection OMR_PROCESSOR_MULTISEGMENTREADDIRECTION_DEFAULT = OmrMultiSegmentReadDirection.Normal;
 
         private readonly FormFix workspace;

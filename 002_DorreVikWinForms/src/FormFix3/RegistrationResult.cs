@@ -11,7 +11,7 @@ namespace DorreVik.WinForms.FormFix3
         private bool autoDisposeFormModel = false;
         /// <summary>
         /// AlignImage reads its size and resolution, so it must be set before AlignImage is called;
-        /// RegisterToModel does not set it.
+        /// RegisterToModel and RegisterToImage set it.
         /// </summary>
         private FormModel formModel = null;
         private readonly FormFix workspace;

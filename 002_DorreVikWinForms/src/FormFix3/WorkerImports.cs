@@ -1338,14 +1338,6 @@ internal static extern int WorkerOMRProcessor_GetSegmentBubbleResultArea(
 				// the loader's own exception type.
 				throw e;
 			}
-			catch (System.Exception e)
-			{
-				throw e;
-			}
-			finally
-			{
-                
-			}
 		}		
 
 	}	
