@@ -56,8 +56,6 @@ namespace DorreVik.WinForms.ScanFix5
 		/// </summary>
 		private void ConstructorHelper()
 		{
-			WorkerImports imports = new WorkerImports();
-
 			/// Extract the DLL and load it
 			WorkerImports.LoadWorkerDllFromResource();
 
@@ -492,12 +490,12 @@ namespace DorreVik.WinForms.ScanFix5
 			get
 			{
 				string debugFile = "";
-				IntPtr tmp_str;
+				IntPtr debugFilePointer;
 
-				WorkerImports.WorkerGetDebugLogFile(ScanFixId, out tmp_str);
+				WorkerImports.WorkerGetDebugLogFile(ScanFixId, out debugFilePointer);
 
 				// PtrToStringUni returns null when the worker hands back a zero pointer.
-				debugFile = Marshal.PtrToStringUni(tmp_str);
+				debugFile = Marshal.PtrToStringUni(debugFilePointer);
 
 				return debugFile;
 			}
@@ -633,12 +631,12 @@ namespace DorreVik.WinForms.ScanFix5
 				// Lock the bits of the bitmap
 				myBmpData = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, bitmap.PixelFormat);
 
-				// Palettized formats need the color table as well. Passing rgb1[0] by ref hands
+				// Palettized formats need the color table as well. Passing colorTable[0] by ref hands
 				// the worker a pointer to the start of the array, and the entry count tells it the
 				// length. The 16 and 24-bit path sends no palette; it passes the bit depth.
 				if( numBitsPixel < 16 )
 				{
-					RGBQUAD[] rgb1 = this.TranslateToGDIColorTable(bitmap.Palette);
+					RGBQUAD[] colorTable = this.TranslateToGDIColorTable(bitmap.Palette);
 
 					// Resolution is cut to whole dots per inch, since Bitmap reports it as a
 					// float.
@@ -646,7 +644,7 @@ namespace DorreVik.WinForms.ScanFix5
 						myBmpData.Stride, 
 						(int)bitmap.HorizontalResolution, (int)bitmap.VerticalResolution,
 						myBmpData.Width, myBmpData.Height, whiteAsZero, myBmpData.Scan0, 
-						bitmap.Palette.Entries.GetLength(0), ref rgb1[0],
+						bitmap.Palette.Entries.GetLength(0), ref colorTable[0],
 						err);
 				}
 				else
@@ -1722,14 +1720,14 @@ namespace DorreVik.WinForms.ScanFix5
 		{
 			// AutoBinarize sends default options with the auto flag set to true; Binarize sends
 			// the caller's options with the flag set to false.
-			BinarizeOptions null_options = new BinarizeOptions();
+			BinarizeOptions default_options = new BinarizeOptions();
             InternalBinarizeOptions worker_options;
 
 			ErrorInfo err = new ErrorInfo();
 
 			int retval = 0;						
 			
-			worker_options = InternalBinarizeOptions.FromExternalOptions(null_options);
+			worker_options = InternalBinarizeOptions.FromExternalOptions(default_options);
 
 			retval = WorkerImports.WorkerBinarize(ScanFixId, ref this.currentHdib, worker_options, 
 				true, err);
@@ -2025,24 +2023,15 @@ namespace DorreVik.WinForms.ScanFix5
 			string ret = "";
             IntPtr retStr;
 
-			try
-			{
-				// An error returned by the worker is thrown, so empty options are never returned in
-				// place of the chain.
-				retval = WorkerImports.WorkerWriteToStream(ScanFixId, err, out retStr);
-				GC.KeepAlive(this);
+			// An error returned by the worker is thrown, so empty options are never returned in
+			// place of the chain.
+			retval = WorkerImports.WorkerWriteToStream(ScanFixId, err, out retStr);
+			GC.KeepAlive(this);
 
-				if ( retval == 0 )
-					throw ErrorHandler.HandleLibraryError(err);
+			if ( retval == 0 )
+				throw ErrorHandler.HandleLibraryError(err);
 			
-				ret = Marshal.PtrToStringUni(retStr);
-
-			}
-			catch(Exception e)
-			{
-				string exMsg = e.Message;
-				throw;
-			}
+			ret = Marshal.PtrToStringUni(retStr);
 
 			return ret;
 
@@ -2627,7 +2616,6 @@ namespace DorreVik.WinForms.ScanFix5
 		/// </summary>
 		private AutoBinarizeOptions ReadAutoBinarizeOptionFromWorker(int Index)
 		{
-			ErrorInfo err = new ErrorInfo();
 			AutoBinarizeOptions options = new AutoBinarizeOptions();
 
 			return options;
@@ -2814,7 +2802,6 @@ namespace DorreVik.WinForms.ScanFix5
 		/// </summary>
         private FlipOptions ReadFlipOptionsFromWorker(int Index)
         {
-			ErrorInfo err = new ErrorInfo();
 			FlipOptions options = new FlipOptions();
 
 			return options;
@@ -2847,7 +2834,6 @@ namespace DorreVik.WinForms.ScanFix5
 		/// </summary>
         private MirrorOptions ReadMirrorOptionsFromWorker(int Index)
         {
-			ErrorInfo err = new ErrorInfo();
 			MirrorOptions options = new MirrorOptions();
 			
 			return options;
@@ -2858,7 +2844,6 @@ namespace DorreVik.WinForms.ScanFix5
 		/// </summary>
         private NegateOptions ReadNegateOptionsFromWorker(int Index)
         {
-			ErrorInfo err = new ErrorInfo();
 			NegateOptions options = new NegateOptions();
 
 			return options;
@@ -3050,7 +3035,6 @@ namespace DorreVik.WinForms.ScanFix5
 		/// </summary>
         private SmoothZoomOptions ReadSmoothZoomOptionsFromWorker(int Index)
         {
-			ErrorInfo err = new ErrorInfo();
 			SmoothZoomOptions options = new SmoothZoomOptions();
 
 			return options;

@@ -639,32 +639,18 @@ namespace DorreVik.WinForms.ScanFix5
 			// and a terminate can never interleave.
 			lock(typeof(WorkerImports))
 			{
-				try
+				// Only the first successful call loads the engine. Later calls skip the load
+				// while the flag is set.
+				if(workerDllLoaded == false)
 				{
-					// Only the first successful call loads the engine. Later calls skip the load
-					// while the flag is set.
-					if(workerDllLoaded == false)
-					{
-						//create our shared instance within the same process of the worker
-						//loader
-						workerLoader = new WorkerLoader();
-						workerLoader.WorkerLoaderInitialize(WorkerImports.GetWorkerDllName(), "{FE74FCB3-C4B6-423f-9CD4-348E737F8A63}", WorkerImports.GetWorkerDllResourceName());
-						// Set only after WorkerLoaderInitialize returns. If it throws, the flag
-						// stays false and the next call tries again.
-						workerDllLoaded = true;
-					}				
-				}
-				catch(WorkerLoaderException wle)
-				{
-					throw wle;
-				}
-				catch(Exception e)
-				{
-					throw e;
-				}
-				finally
-				{
-				}
+					//create our shared instance within the same process of the worker
+					//loader
+					workerLoader = new WorkerLoader();
+					workerLoader.WorkerLoaderInitialize(WorkerImports.GetWorkerDllName(), "{FE74FCB3-C4B6-423f-9CD4-348E737F8A63}", WorkerImports.GetWorkerDllResourceName());
+					// Set only after WorkerLoaderInitialize returns. If it throws, the flag
+					// stays false and the next call tries again.
+					workerDllLoaded = true;
+				}				
 			}
 		}
 		/// <summary>
