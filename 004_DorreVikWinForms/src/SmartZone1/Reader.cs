@@ -59,12 +59,12 @@ namespace DorreVik.WinForms.SmartZone1
 			}
 
 			// Get the result from the OCR process
-			TextBlockResult temp_result = new TextBlockResult();
+			TextBlockResult result = new TextBlockResult();
 			// The result is read back from engine state after the call, so a failed analysis
 			// throws before stale results can be read.
-			temp_result.FillResult(m_OCR_ID);
+			result.FillResult(m_OCR_ID);
 
-			return(temp_result);
+			return(result);
 		}
 
 		/// <summary>
@@ -88,16 +88,16 @@ namespace DorreVik.WinForms.SmartZone1
 				Rectangle rect = new Rectangle(0,0,bitmap.Width, bitmap.Height);
 				// ReadWrite lock on the full image; the bits stay pinned until UnlockBits so Scan0
 				// remains valid for the native call.
-				BitmapData bmd = bitmap.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format1bppIndexed);;
+				BitmapData bmd = bitmap.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format1bppIndexed);
 
 				int black_is_one = 0;
 				// With a two-entry palette, index 1 means black when entry 0 is the brighter
 				// colour, e.g. palette {white, black} gives 1.
 				if(bitmap.Palette.Entries.Length == 2)
 					{
-					Color adsLogoPaletteEntry0 = (Color) bitmap.Palette.Entries.GetValue(0);
-					Color adsLogoPaletteEntry1 = (Color) bitmap.Palette.Entries.GetValue(1);
-					if(adsLogoPaletteEntry0.GetBrightness() > adsLogoPaletteEntry1.GetBrightness())
+					Color paletteEntry0 = bitmap.Palette.Entries[0];
+					Color paletteEntry1 = bitmap.Palette.Entries[1];
+					if(paletteEntry0.GetBrightness() > paletteEntry1.GetBrightness())
 						black_is_one = 1;
 					}
 
@@ -124,10 +124,10 @@ namespace DorreVik.WinForms.SmartZone1
 			}
 
 			// Get the result from the OCR process
-			TextBlockResult temp_result = new TextBlockResult();
-			temp_result.FillResult(m_OCR_ID);
+			TextBlockResult result = new TextBlockResult();
+			result.FillResult(m_OCR_ID);
 
-			return(temp_result);
+			return(result);
 		}
 
 		/// <summary>
@@ -154,10 +154,10 @@ namespace DorreVik.WinForms.SmartZone1
 			}
 
 			// Get the result from the OCR process
-			CharacterResult temp_result = new CharacterResult();
-			temp_result.FillResult(m_OCR_ID);
+			CharacterResult result = new CharacterResult();
+			result.FillResult(m_OCR_ID);
 
-			return(temp_result);
+			return(result);
 		}
 
 		/// <summary>
@@ -180,14 +180,14 @@ namespace DorreVik.WinForms.SmartZone1
 			if(bitmap.PixelFormat == PixelFormat.Format1bppIndexed)
 				{
 				Rectangle rect = new Rectangle(0,0,bitmap.Width, bitmap.Height);
-				BitmapData bmd = bitmap.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format1bppIndexed);;
+				BitmapData bmd = bitmap.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format1bppIndexed);
 
 				int black_is_one = 0;
 				if(bitmap.Palette.Entries.Length == 2)
 					{
-					Color adsLogoPaletteEntry0 = (Color) bitmap.Palette.Entries.GetValue(0);
-					Color adsLogoPaletteEntry1 = (Color) bitmap.Palette.Entries.GetValue(1);
-					if(adsLogoPaletteEntry0.GetBrightness() > adsLogoPaletteEntry1.GetBrightness())
+					Color paletteEntry0 = bitmap.Palette.Entries[0];
+					Color paletteEntry1 = bitmap.Palette.Entries[1];
+					if(paletteEntry0.GetBrightness() > paletteEntry1.GetBrightness())
 						black_is_one = 1;
 					}
 
@@ -205,10 +205,10 @@ namespace DorreVik.WinForms.SmartZone1
 			}
 
 			// Get the result from the OCR process
-			CharacterResult temp_result = new CharacterResult();
-			temp_result.FillResult(m_OCR_ID);
+			CharacterResult result = new CharacterResult();
+			result.FillResult(m_OCR_ID);
 
-			return(temp_result);
+			return(result);
 		}
 
 		/// <summary>

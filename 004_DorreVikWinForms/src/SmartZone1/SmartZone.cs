@@ -108,7 +108,7 @@ namespace DorreVik.WinForms.SmartZone1 {
             }
             // Guards against destroying twice; the id is zeroed before the error check so a throw
             // does not trigger a second destroy.
-            if(SmartZoneId != (int) 0) {
+            if(SmartZoneId != 0) {
                 int error = 0;
                 error = WorkerImports.WorkerDestroy(SmartZoneId);
                 SmartZoneId = 0;

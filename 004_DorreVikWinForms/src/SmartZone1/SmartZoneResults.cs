@@ -108,7 +108,7 @@ namespace DorreVik.WinForms.SmartZone1
 				m_Strings.Clear();
 				m_Strings.Add(value);
 
-				m_Confidences.SetValue(100, 0);
+				m_Confidences[0] = 100;
 
 				m_NumberResults = 1;
 				base.Confidence = 100;
@@ -160,12 +160,12 @@ namespace DorreVik.WinForms.SmartZone1
 		public string AlternateText(int index)
 		{
 			// Valid indexes are 0 to NumberResults - 1; both bounds raise the same error code
-			// 8006.
+			// SMARTZONE_ERROR_INVALID_INDEX.
 			if (index < 0)
-				throw new InvalidIndexException(8006, "Invalid index");
+				throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 
 			if (index >= m_NumberResults)
-				throw new InvalidIndexException(8006, "Invalid index");
+				throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 
 			return m_Strings[index];
 		}
@@ -179,14 +179,14 @@ namespace DorreVik.WinForms.SmartZone1
 		public int AlternateConfidence(int index)
 		{
 			if (index < 0)
-				throw new InvalidIndexException(8006, "Invalid index");
+				throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 
 			if (index >= m_NumberResults)
-				throw new InvalidIndexException(8006, "Invalid index");
+				throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 
 			// The confidence array can be longer than NumberResults after a smaller refill, so the
 			// bound check above is what keeps stale slots out.
-			return (int)m_Confidences.GetValue(index);
+			return m_Confidences[index];
 		}
 		#endregion
 
@@ -203,9 +203,9 @@ namespace DorreVik.WinForms.SmartZone1
 
 			switch (ret)
 			{
-				case 0:
+				case (int) ErrorCodes.SMARTZONE_OK:
 					break;
-				case 8005:
+				case (int) ErrorCodes.SMARTZONE_ERROR_IMAGENOTAVAILABLE:
 					break;
 				default:
 					ErrorHandler.HandleError(ret);
@@ -221,13 +221,13 @@ namespace DorreVik.WinForms.SmartZone1
 
 			// get the number of results
 			int NumberResults = 0;
-			// As with the area, 8005 is accepted as success here.
+			// As with the area, SMARTZONE_ERROR_IMAGENOTAVAILABLE is accepted as success here.
 			ret = WorkerImports.WorkerGetCharacterNumberResults(SmartZoneId, out NumberResults);
 			switch (ret)
 			{
-				case 0:
+				case (int) ErrorCodes.SMARTZONE_OK:
 					break;
-				case 8005:
+				case (int) ErrorCodes.SMARTZONE_ERROR_IMAGENOTAVAILABLE:
 					break;
 				default:
 					ErrorHandler.HandleError(ret);
@@ -264,12 +264,12 @@ namespace DorreVik.WinForms.SmartZone1
 
 				// add result to collection of results
 				m_Strings.Add(tempString);
-				m_Confidences.SetValue(confidence, m_NumberResults);
+				m_Confidences[m_NumberResults] = confidence;
 				m_NumberResults ++;
 			}
 			// The overall confidence is that of the first alternate, or 0 when the engine reports
 			// no results.
-			base.Confidence = m_NumberResults > 0 ? (int)m_Confidences.GetValue(0) : 0;
+			base.Confidence = m_NumberResults > 0 ? m_Confidences[0] : 0;
 		}
 		#endregion
 	}
@@ -673,7 +673,7 @@ namespace DorreVik.WinForms.SmartZone1
 			if (index < 0)
 				return false;
 
-			return (bool)m_OnArray.GetValue((CharToIndex(character)));
+			return m_OnArray[CharToIndex(character)];
 		}
 
 		/// <summary>
@@ -695,9 +695,9 @@ namespace DorreVik.WinForms.SmartZone1
 			{
 				// A flag is changed, and the set marked modified and Custom, only when it actually
 				// flips from off to on.
-				if ((bool)inSet.m_OnArray.GetValue(i) == true && (bool)m_OnArray.GetValue(i) == false)
+				if (inSet.m_OnArray[i] == true && m_OnArray[i] == false)
 				{
-					m_OnArray.SetValue(true, i);
+					m_OnArray[i] = true;
 					m_Modified = true;
 					m_CharSet = EnumCharacterSet.Custom;
 				}
@@ -715,9 +715,9 @@ namespace DorreVik.WinForms.SmartZone1
 				int index = CharToIndex(characters[i]);
 				if (index >= 0)
 				{
-					if ((bool)m_OnArray.GetValue(index) == true)
+					if (m_OnArray[index] == true)
 					{
-						m_OnArray.SetValue(false, index);
+						m_OnArray[index] = false;
 						m_Modified = true;
 						m_CharSet = EnumCharacterSet.Custom;
 					}
@@ -733,9 +733,9 @@ namespace DorreVik.WinForms.SmartZone1
 		{
 			for (int i = 0; i < inSet.m_OnArray.Length; i ++)
 			{
-				if ((bool)inSet.m_OnArray.GetValue(i) == true && (bool)m_OnArray.GetValue(i) == true)
+				if (inSet.m_OnArray[i] == true && m_OnArray[i] == true)
 				{
-					m_OnArray.SetValue(false, i);
+					m_OnArray[i] = false;
 					m_Modified = true;
 					m_CharSet = EnumCharacterSet.Custom;
 				}
@@ -754,9 +754,9 @@ namespace DorreVik.WinForms.SmartZone1
 				int index = CharToIndex(characters[i]);
 				if (index >= 0)
 				{
-					if ((bool)m_OnArray.GetValue(index) == false)
+					if (m_OnArray[index] == false)
 					{
-						m_OnArray.SetValue(true, index);
+						m_OnArray[index] = true;
 						m_Modified = true;
 						m_CharSet = EnumCharacterSet.Custom;
 					}
@@ -772,7 +772,7 @@ namespace DorreVik.WinForms.SmartZone1
 			// as the character with code 8364.
 			for (int index = 0; index < m_OnArray.Length; index ++)
 			{
-				if ((bool)m_OnArray.GetValue(index) == true)
+				if (m_OnArray[index] == true)
 					b.Append(IndexToChar(index));
 			}
 			return b.ToString();
@@ -844,7 +844,7 @@ namespace DorreVik.WinForms.SmartZone1
 						ErrorHandler.HandleError(ret);
 				
 					if (isContained)
-						m_OnArray.SetValue (true, i);
+						m_OnArray[i] = true;
 				}
 			}
 			else

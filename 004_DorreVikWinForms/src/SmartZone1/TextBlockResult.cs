@@ -39,7 +39,7 @@ public class TextBlockResult : Result
 						// line break between multiple text lines
 						sb.Append("\r\n");
 					}
-					TextLineResult l = (TextLineResult)m_TextLines.GetValue(i);
+					TextLineResult l = m_TextLines[i];
 					sb.Append(l.Text);
 				}
 			}
@@ -105,13 +105,13 @@ public class TextBlockResult : Result
 		// does not need to call into worker in order to get values
 		if (index < 0)
 		{
-			throw new InvalidIndexException(8006, "Invalid index");
+			throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 		}
 		// This check also rejects every index when the array is null, because NumberTextLines is 0
 		// then.
 		if (index >= NumberTextLines)
 		{
-			throw new InvalidIndexException(8006, "Invalid index");
+			throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 		}
 		return m_TextLines[index];
 	}
@@ -130,11 +130,11 @@ public class TextBlockResult : Result
 		// does not need to call into worker in order to get values
 		if (index < 0)
 		{
-			throw new InvalidIndexException(8006, "Invalid index");
+			throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 		}
 		if (index >= NumberTextLines)
 		{
-			throw new InvalidIndexException(8006, "Invalid index");
+			throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 		}
 		
 		// remove the object from the array by creating a new, smaller array
@@ -144,14 +144,14 @@ public class TextBlockResult : Result
 		TextLineResult[] newTextLines = new TextLineResult[m_TextLines.Length - 1];
 		for (i = 0; i < index; i++)
 		{
-			newTextLines.SetValue(m_TextLines.GetValue(i), i);
+			newTextLines[i] = m_TextLines[i];
 		}
 		// Skips the deleted slot. Later elements move down one place, so deleting index 1 of
 		// [a,b,c] gives [a,c].
 		i++;
 		for (; i < m_TextLines.Length; i++)
 		{
-			newTextLines.SetValue(m_TextLines.GetValue(i), i-1);
+			newTextLines[i-1] = m_TextLines[i];
 		}
 		
 		// overwrite old array with new array
@@ -216,7 +216,7 @@ public class TextBlockResult : Result
 				TextLineResult tl = new TextLineResult();
 				// The object is stored before it is filled, so every slot holds a line even if
 				// filling throws partway.
-				m_TextLines.SetValue(tl, i);
+				m_TextLines[i] = tl;
 				tl.FillResult(SmartZoneId);
 				// The line's confidence is only valid after its FillResult has run, so the sum
 				// must follow the fill.

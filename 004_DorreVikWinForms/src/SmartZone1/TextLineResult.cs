@@ -35,7 +35,7 @@ public class TextLineResult : Result
 				// characters' own text.
 				for (int i = 0; i < m_Characters.Length; i++)
 				{
-					CharacterResult l = (CharacterResult)m_Characters.GetValue(i);
+					CharacterResult l = m_Characters[i];
 					sb.Append(l.Text);
 				}
 			}
@@ -102,13 +102,13 @@ public class TextLineResult : Result
 		// does not need to call into worker in order to get values
 		if (index < 0)
 		{
-			throw new InvalidIndexException(8006, "Invalid index");
+			throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 		}
 		// This check also rejects every index when the array is null, because NumberCharacters is
 		// 0 then.
 		if (index >= NumberCharacters)
 		{
-			throw new InvalidIndexException(8006, "Invalid index");
+			throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 		}
 		return m_Characters[index];
 	}
@@ -127,11 +127,11 @@ public class TextLineResult : Result
 		// does not need to call into worker in order to get values
 		if (index < 0)
 		{
-			throw new InvalidIndexException(8006, "Invalid index");
+			throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 		}
 		if (index >= NumberCharacters)
 		{
-			throw new InvalidIndexException(8006, "Invalid index");
+			throw new InvalidIndexException((int) ErrorCodes.SMARTZONE_ERROR_INVALID_INDEX, "Invalid index");
 		}
 		
 		// remove the object from the array by creating a new, smaller array
@@ -140,14 +140,14 @@ public class TextLineResult : Result
 		CharacterResult[] newCharacters = new CharacterResult[m_Characters.Length - 1];
 		for (i = 0; i < index; i++)
 		{
-			newCharacters.SetValue(m_Characters.GetValue(i), i);
+			newCharacters[i] = m_Characters[i];
 		}
 		// Skips the deleted slot. Later characters move down one place, so deleting index 0 of
 		// [x,y] gives [y].
 		i++;
 		for (; i < m_Characters.Length; i++)
 		{
-			newCharacters.SetValue(m_Characters.GetValue(i), i-1);
+			newCharacters[i-1] = m_Characters[i];
 		}
 		
 		// overwrite old array with new array
@@ -212,7 +212,7 @@ public class TextLineResult : Result
 				CharacterResult cr = new CharacterResult();
 				// The object is stored before it is filled, so every slot holds a character even
 				// if filling throws.
-				m_Characters.SetValue(cr, i);
+				m_Characters[i] = cr;
 				cr.FillResult(SmartZoneId);
 				// The character's confidence is read only after its FillResult has set it.
 				confidence += cr.Confidence;

@@ -288,10 +288,6 @@ internal class WorkerImports
 					throw e;
 				}
 			}
-			catch (Exception e)
-			{
-				throw e;
-			}
 		}
 	}
 	
